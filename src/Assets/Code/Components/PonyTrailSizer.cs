@@ -1,0 +1,36 @@
+using AdvancedInspector;
+using UnityEngine;
+
+namespace Assets.Code.Components {
+    /// <summary>
+    /// Widens the trail with speed, easing toward the target width each frame.
+    /// </summary>
+    public class PonyTrailSizer : MonoBehaviour {
+        public TrailRenderer trail;
+        public RangeFloat trailWidthRange;
+        public float maxMoveSpeed;
+        public float changeSpeed;
+
+        private Vector3 lastPos;
+
+        public void OnEnable() {
+            this.lastPos = transform.position;
+            this.trail.startWidth = this.trailWidthRange.min;
+        }
+
+        public void OnDisable() {
+            this.trail.startWidth = this.trailWidthRange.min;
+        }
+        
+        public void LateUpdate() {
+            var t = this.transform.position;
+            // Speed in world units per second from the last frame's movement.
+            var speed = (t - lastPos).magnitude / Time.deltaTime;
+            this.lastPos = t;
+            
+            var lastWidth = trail.startWidth;
+            // Speed above maxMoveSpeed makes Mathf.Lerp clamp to the range maximum.
+            trail.startWidth = trail.endWidth = Mathf.Lerp(lastWidth, Mathf.Lerp(trailWidthRange.min, trailWidthRange.max, speed / maxMoveSpeed), Time.deltaTime * changeSpeed);
+        }
+    }
+}

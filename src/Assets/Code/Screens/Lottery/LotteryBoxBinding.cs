@@ -1,0 +1,21 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace Assets.Code.Screens.Lottery {
+
+/// <summary>
+/// Holds the animated parts of one reward box; opened records whether it has been opened.
+/// </summary>
+public class LotteryBoxBinding : MonoBehaviour {
+  public DOTweenAnimation boxDoTween;
+  public DOTweenAnimation boxShake;
+  public ParticleSystem openingFlash;
+  public ParticleSystem openingFlashBang;
+  public Transform spinningShine;
+  public ParticleSystem glitter;
+  public GameObject box;
+  public CarButtonLottery carButton;
+  public bool opened;
+}
+
+}
