@@ -22,6 +22,7 @@ namespace UnityEngine {
       Engine.deferActivation(() => {
         var root = copyTree(go, null, map);
         root.name = go.name + "(Clone)";
+        Engine.refresh(root);
         foreach (var pair in map.ToArray())
           if (pair.Key is Component c && !(c is Transform)) copyFields(c, pair.Value, map, 0);
       });
@@ -58,7 +59,7 @@ namespace UnityEngine {
     static IEnumerable<FieldInfo> serialized(Type type) {
       for (var t = type; t != null && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
         foreach (var f in t.GetFields(FIELDS))
-          if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && serializable(f.FieldType))
+          if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && serializable(f.FieldType))
             yield return f;
     }
 
@@ -121,7 +122,7 @@ namespace UnityEngine {
     static object blank(Type t, string name, GameObject owner, int depth) {
       if (t == typeof(string)) return "";
       if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-      if (t.IsAbstract || t.IsInterface || depth > 3) return null;
+      if (t.IsAbstract || t.IsInterface || depth > 1) return null;
       if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) {
         var rect = t == typeof(RectTransform) || t.Namespace == "UnityEngine.UI" || owner.transform is RectTransform;
         var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
