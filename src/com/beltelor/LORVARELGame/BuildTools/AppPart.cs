@@ -201,13 +201,12 @@ namespace com.beltelor.LORVARELGame.BuildTools {
 
 		public Dictionary<string, object> toJsonDict() {
 			var d = new Dictionary<string, object>();
-			// Stores the enum value rather than its string name, so the serialized form depends on
-			// how the JSON serializer renders enums.
-			d.Add(JKEY_NAME, type);
+			// Part names are written as parseAppPartType reads them.
+			d.Add(JKEY_NAME, type.asString());
 			// Written in lowercase so that readKind can parse it back.
 			d.Add(JKEY_KIND, kind.ToString().ToLower());
-			d.Add(JKEY_DEPS, dependencyNames.ToList());
-			d.Add(JKEY_CONFLICTS, conflictsWith.ToList());
+			d.Add(JKEY_DEPS, dependencyNames.Select(_ => _.asString()).ToList());
+			d.Add(JKEY_CONFLICTS, conflictsWith.Select(_ => _.asString()).ToList());
 			return d;
 		}
 
