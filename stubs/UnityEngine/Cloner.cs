@@ -10,7 +10,7 @@ namespace UnityEngine {
   internal static class Cloner {
     const BindingFlags FIELDS = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    internal static Object clone(Object original) {
+    internal static Object clone(Object original, Action<Transform> place = null) {
       var map = new Dictionary<Object, Object>();
       var go = original as GameObject ?? (original as Component)?.gameObject;
       if (go == null) {
@@ -22,6 +22,7 @@ namespace UnityEngine {
       Engine.deferActivation(() => {
         var root = copyTree(go, null, map);
         root.name = go.name + "(Clone)";
+        place?.Invoke(root.transform);
         Engine.refresh(root);
         foreach (var pair in map.ToArray())
           if (pair.Key is Component c && !(c is Transform)) copyFields(c, pair.Value, map, 0);

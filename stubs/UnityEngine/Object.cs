@@ -45,10 +45,7 @@ namespace UnityEngine {
     public static T Instantiate<T>(T original) where T : Object { return (T) Cloner.clone(original); }
 
     public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-      var clone = Cloner.clone(original);
-      var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-      if (t != null) { t.position = position; t.rotation = rotation; }
-      return clone;
+      return Cloner.clone(original, t => { t.position = position; t.rotation = rotation; });
     }
 
     public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
@@ -58,7 +55,7 @@ namespace UnityEngine {
       foreach (var go in Engine.liveObjects()) {
         if (go is T g) result.Add(g);
         foreach (var c in go.components)
-          if (c is T t && (!(c is Behaviour b) || b.enabled)) result.Add(t);
+          if (c is T t && !c.destroyed) result.Add(t);
       }
       return result.ToArray();
     }

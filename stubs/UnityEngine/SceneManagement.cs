@@ -33,6 +33,7 @@ namespace UnityEngine.SceneManagement {
       internal string name;
       internal LoadSceneMode mode;
       internal int frame;
+      internal bool async;
     }
 
     static readonly List<(string name, Action build)> registered = new List<(string, Action)>();
@@ -67,14 +68,16 @@ namespace UnityEngine.SceneManagement {
 
     public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(s => s.name == name)); }
 
-    public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+    public static void LoadScene(string sceneName) { request(sceneName, LoadSceneMode.Single, false); }
 
-    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) {
+    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return request(sceneName, mode, true); }
+
+    static AsyncOperation request(string sceneName, LoadSceneMode mode, bool async) {
       if (registered.All(r => r.name != sceneName)) {
         Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings");
         return null;
       }
-      var load = new Load {op = new AsyncOperation(), name = sceneName, mode = mode, frame = Time.frameCount};
+      var load = new Load {op = new AsyncOperation(), name = sceneName, mode = mode, frame = Time.frameCount, async = async};
       pending.Add(load);
       return load.op;
     }
@@ -86,12 +89,16 @@ namespace UnityEngine.SceneManagement {
       return true;
     }
 
-    // Loads requested in an earlier frame, in order: each reaches 0.9 first, then activates when allowed.
+    // Loads requested in an earlier frame, in order. An async one loads over frames up to 0.9,
+    // then activates in a later frame when allowed.
     internal static void process() {
       while (pending.Count > 0) {
         var load = pending[0];
         if (load.frame >= Time.frameCount) return;
-        if (load.op.progress < 0.9f) load.op.progress = 0.9f;
+        if (load.async && load.op.progress < 0.9f) {
+          load.op.progress = Math.Min(0.9f, load.op.progress + 0.3f);
+          return;
+        }
         if (!load.op.allowSceneActivation) return;
         pending.RemoveAt(0);
         activate(load);
