@@ -1,6 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
+using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Concurrent {
   /// <summary>A value that arrives later, at most once, through its Promise.</summary>
@@ -82,6 +84,29 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       return Future<A>.async(p => {
         foreach (var f in futures) f.onComplete(a => p.tryComplete(a));
       });
+    }
+
+    /// <summary>
+    /// The future's value as a Right, or, when it has not come within the seconds (real time), a
+    /// Left with the time waited.
+    /// </summary>
+    public static Future<Either<Duration, A>> timeout<A>(this Future<A> future, float seconds) {
+      if (future.isCompleted) return successful(Either<Duration, A>.Right(future.value.get));
+      var start = Time.realtimeSinceStartup;
+      return Future<Either<Duration, A>>.async(p => {
+        var timer = ASync.StartCoroutine(realtimeDelay(start + seconds, () => p.tryComplete(
+          Either<Duration, A>.Left(Duration.fromSeconds(Time.realtimeSinceStartup - start))
+        )));
+        future.onComplete(a => {
+          timer.stop();
+          p.tryComplete(Either<Duration, A>.Right(a));
+        });
+      });
+    }
+
+    static IEnumerator realtimeDelay(float until, Act action) {
+      while (Time.realtimeSinceStartup < until) yield return null;
+      action();
     }
   }
 }
