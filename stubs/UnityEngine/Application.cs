@@ -6,7 +6,7 @@ namespace UnityEngine {
 
   public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, Landscape = 3 }
 
-  public static class Application {
+  public static partial class Application {
     // Set by the host: the editor's play mode by default.
     public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxEditor;
     public static bool isEditor { get; set; } = true;
@@ -18,7 +18,7 @@ namespace UnityEngine {
     }
   }
 
-  public static class Time {
+  public static partial class Time {
     internal static float frameTime, frameDelta, fixedTime;
     internal static bool inFixedStep;
     internal static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
@@ -31,7 +31,7 @@ namespace UnityEngine {
     public static float timeScale { get; set; } = 1;
   }
 
-  public static class Screen {
+  public static partial class Screen {
     // Set by the host.
     public static int width { get; set; } = 1280;
     public static int height { get; set; } = 720;

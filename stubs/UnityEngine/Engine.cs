@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
-  public static class Engine {
+  public static partial class Engine {
     internal static readonly List<GameObject> all = new List<GameObject>();
     static readonly List<GameObject> deferred = new List<GameObject>();
     static readonly List<Object> toDestroy = new List<Object>();

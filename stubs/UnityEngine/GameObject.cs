@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
-  public sealed class GameObject : Object {
+  public sealed partial class GameObject : Object {
     internal readonly List<Component> components = new List<Component>();
     internal SceneData sceneData;
     internal bool activeFlag = true;
@@ -70,7 +70,7 @@ namespace UnityEngine {
     }
   }
 
-  public class Component : Object {
+  public partial class Component : Object {
     internal bool awoken, enabledCalled, started;
     public GameObject gameObject { get; internal set; }
     public Transform transform { get { return gameObject.transform; } }
@@ -87,10 +87,9 @@ namespace UnityEngine {
       get { return enabledFlag; }
       set { if (enabledFlag == value) return; enabledFlag = value; if (gameObject) Engine.refresh(gameObject); }
     }
-    public bool isActiveAndEnabled { get { return enabledCalled; } }
   }
 
-  public class MonoBehaviour : Behaviour {
+  public partial class MonoBehaviour : Behaviour {
     public Coroutine StartCoroutine(IEnumerator routine) {
       if (!gameObject.activeInHierarchy) {
         Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");

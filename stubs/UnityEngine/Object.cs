@@ -14,8 +14,6 @@ namespace UnityEngine {
       set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else _name = value ?? ""; }
     }
 
-    public int GetInstanceID() { return RuntimeHelpers.GetHashCode(this); }
-
     public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
     public static bool operator ==(Object a, Object b) {

@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-  public class Transform : Component {
+  public partial class Transform : Component {
     internal Transform parentT;
     internal readonly List<Transform> children = new List<Transform>();
 
