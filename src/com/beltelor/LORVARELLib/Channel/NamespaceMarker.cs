@@ -1,0 +1,2 @@
+// The game imports this namespace but uses nothing from it; the marker only makes it exist.
+namespace com.beltelor.LORVARELLib.Channel { static class NamespaceMarker { } }
