@@ -1,4 +1,2 @@
-namespace com.beltelor.LORVARELLib.Reactive.binding {
-  // Keeps the namespace, imported by LVLService, alive; nothing in the tree names a type of it.
-  static class NamespaceMarker {}
-}
+// The game imports this namespace but uses nothing from it; the marker only makes it exist.
+namespace com.beltelor.LORVARELLib.Reactive.binding { static class NamespaceMarker { } }
