@@ -11,7 +11,7 @@ namespace DG.Tweening {
     public float duration = 1;
     public Ease easeType;
     // The end scale or position; endValueFloat is the end alpha of a fade.
-    public Vector3 endValueV3;
+    public Vector3 endValueV3 = Vector3.one;
     public float endValueFloat;
     public bool isFrom, autoPlay;
     [NonSerialized] public Tween tween;
