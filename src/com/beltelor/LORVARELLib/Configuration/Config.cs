@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Formats.MiniJSON;
 using com.beltelor.LORVARELLib.Functional;
 
@@ -103,6 +104,13 @@ namespace com.beltelor.LORVARELLib.Configuration {
     public bool getBool(string key) { return get(key, boolParser); }
     public Option<bool> optBool(string key) { return opt(key, boolParser); }
 
+    /// <summary>A sub-config {"from": x, "to": y}.</summary>
+    public FRange getFRange(string key) {
+      var cfg = getSubConfig(key);
+      return new FRange(cfg.getFloat("from"), cfg.getFloat("to"));
+    }
+
+    /// <summary>A sub-config {"width": w, "height": h}.</summary>
     public Size getSize(string key) {
       var cfg = getSubConfig(key);
       return new Size(cfg.getInt("width"), cfg.getInt("height"));

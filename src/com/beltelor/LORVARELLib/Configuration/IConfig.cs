@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
 
 namespace com.beltelor.LORVARELLib.Configuration {
@@ -21,6 +22,7 @@ namespace com.beltelor.LORVARELLib.Configuration {
     Option<float> optFloat(string key);
     bool getBool(string key);
     Option<bool> optBool(string key);
+    FRange getFRange(string key);
     Size getSize(string key);
     object getObject(string key);
 

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace com.beltelor.LORVARELLib.Utilities {
+  public enum AppTargetPlatform { Android, iOS, Other }
+
+  public static class AppUtils {
+    public static AppTargetPlatform targetPlatform {
+      get {
+        switch (Application.platform) {
+          case RuntimePlatform.Android: return AppTargetPlatform.Android;
+          case RuntimePlatform.IPhonePlayer: return AppTargetPlatform.iOS;
+          default: return AppTargetPlatform.Other;
+        }
+      }
+    }
+  }
+}
