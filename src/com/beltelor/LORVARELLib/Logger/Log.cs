@@ -55,7 +55,8 @@ namespace com.beltelor.LORVARELLib.Logger {
       public void error(string shown, string message, string backtrace) {
         if (level < Level.ERROR) return;
         UnityEngine.Debug.LogError("[ERROR] " + shown);
-        errorLogged?.Invoke(message, backtrace ?? "");
+        try { errorLogged?.Invoke(message, backtrace ?? ""); }
+        catch (Exception e) { warn("Error reporter failed: " + e); }
       }
     }
   }
