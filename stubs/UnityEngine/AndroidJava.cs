@@ -52,6 +52,8 @@ namespace UnityEngine {
   /// <summary>Unity's side of JNI: finds classes, members and converts values.</summary>
   static class JavaVM {
     public static Type find(string className) {
+      if (Application.platform != RuntimePlatform.Android)
+        throw new AndroidJavaException("JNI: the Java bridge works only on Android");
       Type t;
       if (!AndroidDevice.classes.TryGetValue(className, out t))
         throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
