@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
+using com.beltelor.LORVARELLib.Logger;
 
 namespace com.beltelor.GoogleAnalytics.Implementations {
   /// <summary>
   /// Posts each hit as a Measurement Protocol request to the collect URL, once per tracking id.
-  /// Sending does not block the caller.
+  /// Sending does not block the caller; a failed send is only logged.
   /// </summary>
   public class GAClientImpl : IGAClient {
     static readonly HttpClient http = new HttpClient();
@@ -70,7 +71,10 @@ namespace com.beltelor.GoogleAnalytics.Implementations {
       foreach (var tid in trackingIds) {
         var p = new List<KeyValuePair<string, string>>(hit);
         add(p, "tid", tid);
-        http.PostAsync(collectUrl, new FormUrlEncodedContent(p));
+        http.PostAsync(collectUrl, new FormUrlEncodedContent(p)).ContinueWith(t => {
+          if (t.IsFaulted) Log.warn($"GA hit to {collectUrl} failed: {t.Exception.InnerException.Message}");
+          else using (t.Result) if (!t.Result.IsSuccessStatusCode) Log.warn($"GA hit to {collectUrl}: {(int) t.Result.StatusCode}");
+        });
       }
     }
   }
