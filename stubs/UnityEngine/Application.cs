@@ -11,6 +11,7 @@ namespace UnityEngine {
     public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxEditor;
     public static bool isEditor { get; set; } = true;
     public static int targetFrameRate { get; set; } = -1;
+    public static string persistentDataPath { get; set; } = Environment.CurrentDirectory;
 
     public static void OpenURL(string url) {
       Engine.openedUrls.Add(url);

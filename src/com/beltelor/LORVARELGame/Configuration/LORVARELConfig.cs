@@ -260,7 +260,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
         adNetworks: createEmitter(AdNetworkEmitter.Type.Incentivized, cfg)
       ));
       banner = lorvarelCfg.optSubConfig("ads.banner").map(cfg => new BannerCfg(
-        bannerType: cfg.getString("type").mapVal(v => {
+        type: cfg.getString("type").mapVal(v => {
           switch (v) {
             case "top": return BannerCfg.Type.Top;
             case "bottom": return BannerCfg.Type.Bottom;

@@ -18,7 +18,7 @@ namespace com.beltelor.LORVARELGame.Services {
     /// Three endpoints, numbered 1 to 3, all queried by fetch.
     /// </summary>
     static readonly string[] geocodingUrls =
-      F.arrayFill(3, idx => $"http://{idx + 1}.geo.service.example/csv");
+      LORVARELSettings.geocodingUrls;
 
     public static readonly PrefVal<Option<GeocodeResult>> cache =
       PrefVal.player.custom(
