@@ -3,7 +3,6 @@ using Assets.Code.Screens.enums;
 using com.beltelor.LORVARELLib.Configuration;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
-using Rackspace.Collections.Immutable;
 using LORVARELConfig = com.beltelor.LORVARELLib.Configuration.Config;
 
 namespace Assets.Code.Configuration {
