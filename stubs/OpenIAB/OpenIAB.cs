@@ -1,0 +1,73 @@
+// Stands in for the OpenIAB billing plugin: a store where billing is supported, nothing is owned and every purchase answers unpaid.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace OnePF {
+  public static class OpenIAB {
+    const int OK = 0, ERROR = 6, USER_CANCELLED = -1005;
+    static bool debugLog;
+    static string debugTag;
+    static int nextPurchase = USER_CANCELLED, nextQuery = OK;
+
+    public static void enableDebugLogging(bool enabled, string tag) {
+      debugLog = enabled;
+      debugTag = tag;
+    }
+
+    public static void init(Options options) {
+      log($"init with stores [{string.Join(", ", options.availableStoreNames ?? new string[0])}]: billing supported");
+      OpenIABEventManager.billingSupported();
+    }
+
+    public static void queryInventory(string[] skus) {
+      var response = nextQuery;
+      nextQuery = OK;
+      log($"queryInventory [{string.Join(", ", skus)}]: {response}");
+      if (response == OK) OpenIABEventManager.queryInventorySucceeded(new Inventory());
+      else OpenIABEventManager.queryInventoryFailed($"Error refreshing inventory (querying owned items). {describe(response)}");
+    }
+
+    public static void purchaseProduct(string sku, string developerPayload = "") {
+      var response = nextPurchase;
+      nextPurchase = USER_CANCELLED;
+      log($"purchaseProduct {sku}: {response}");
+      if (response == OK) OpenIABEventManager.purchaseSucceeded(Purchase.CreateFromSku(sku));
+      else OpenIABEventManager.purchaseFailed(response, $"Purchase of {sku} failed. {describe(response)}");
+    }
+
+    public static void consumeProduct(Purchase purchase) {
+      log($"consumeProduct {purchase.Sku}");
+      OpenIABEventManager.consumePurchaseSucceeded(purchase);
+    }
+
+    // Restores nothing: the store holds no purchase, so no transactionRestored event follows.
+    public static void restoreTransactions() { log("restoreTransactions: nothing to restore"); }
+
+    // Test-only (nothing in src or example calls these): the store's answer to the next purchase or query.
+    public static void nextPurchaseSucceeds() { nextPurchase = OK; }
+    public static void nextPurchaseFails(int response) { nextPurchase = response; }
+    public static void nextQueryFails(int response) { nextQuery = response; }
+
+    static string describe(int response) {
+      var text = response == ERROR ? "Error" : response == USER_CANCELLED ? "User cancelled" :
+        response == 7 ? "Item Already Owned" : response == -1002 ? "Bad response received" : "Unknown";
+      return $"(response: {response}:{text})";
+    }
+
+    static void log(string message) { if (debugLog) Debug.Log($"{debugTag} OpenIAB {message}"); }
+  }
+
+  public static class OpenIAB_Android {
+    public const string STORE_GOOGLE = "com.google.play";
+  }
+
+  public enum OptionsVerifyMode { VERIFY_EVERYTHING }
+  public enum SearchStrategy { INSTALLER_THEN_BEST_FIT }
+
+  public class Options {
+    public string[] prefferedStoreNames, availableStoreNames;
+    public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
+    public OptionsVerifyMode verifyMode;
+    public SearchStrategy storeSearchStrategy;
+  }
+}
