@@ -22,6 +22,7 @@ namespace OnePF {
     public static void queryInventory(string[] skus) {
       var response = nextQuery;
       nextQuery = OK;
+      queried.Add(skus);
       log($"queryInventory [{string.Join(", ", skus)}]: {response}");
       if (response == OK) OpenIABEventManager.queryInventorySucceeded(new Inventory());
       else OpenIABEventManager.queryInventoryFailed($"Error refreshing inventory (querying owned items). {describe(response)}");
@@ -43,7 +44,9 @@ namespace OnePF {
     // Restores nothing: the store holds no purchase, so no transactionRestored event follows.
     public static void restoreTransactions() { log("restoreTransactions: nothing to restore"); }
 
-    // Test-only (nothing in src or example calls these): the store's answer to the next purchase or query.
+    // Test-only (nothing in src or example calls these): the store's answer to the next purchase or query,
+    // and the skus of each query that it answered.
+    public static readonly List<string[]> queried = new List<string[]>();
     public static void nextPurchaseSucceeds() { nextPurchase = OK; }
     public static void nextPurchaseFails(int response) { nextPurchase = response; }
     public static void nextQueryFails(int response) { nextQuery = response; }
@@ -58,7 +61,7 @@ namespace OnePF {
   }
 
   public static class OpenIAB_Android {
-    public const string STORE_GOOGLE = "com.google.play";
+    public const string STORE_GOOGLE = "google";
   }
 
   public enum OptionsVerifyMode { VERIFY_EVERYTHING }

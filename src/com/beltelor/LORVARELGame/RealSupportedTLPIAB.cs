@@ -91,7 +91,7 @@ namespace com.beltelor.LORVARELGame {
       foreach (var purchase in inventory.GetAllPurchases()) registerPurchase(purchase);
     }
 
-    static ASyncOneAtATimeQueue<string, Option<LORVARELPurchase>> createPurchaseProductQueue(IGAClient analytics) =>
+    ASyncOneAtATimeQueue<string, Option<LORVARELPurchase>> createPurchaseProductQueue(IGAClient analytics) =>
       new ASyncOneAtATimeQueue<string, Option<LORVARELPurchase>>((sku, promise) => {
         Action unsubscribe = null;
         // Do the purchase
@@ -117,6 +117,7 @@ namespace com.beltelor.LORVARELGame {
           else if (errorNo == 7) {
             Log.info(exc);
             // We treat this as successful purchase.
+            registerPurchase(Purchase.CreateFromSku(sku));
             promise.complete(F.some(Purchase.CreateFromSku(sku).toLorvarel()));
           }
           // Log other errors.
