@@ -4,7 +4,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
-using Assets.Code.PonyGameBase.Characters;
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Factories;
 using Assets.Code.Utils;
@@ -12,7 +11,6 @@ using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;
-using com.beltelor.LORVARELGame.Logging;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -136,9 +134,9 @@ namespace Assets.Code.Init {
       // Ads are built lazily from the config future; when Parts.tlpgame_ads is off, an unfulfilled
       // future is passed, so the init callback can never run.
       var ads = DelayedInitSubsystem.a(
-        future: Parts.tlpgame_ads ? lorvarelConfig.future : Future<LORVARELConfig>.unfulfilled,
-        optMap: F.none<LORVARELConfig>,
-        init: cfg => {
+        backing: Parts.tlpgame_ads ? lorvarelConfig.future : Future<LORVARELConfig>.unfulfilled,
+        readCached: F.none<LORVARELConfig>,
+        mapper: cfg => {
           var res = LORVARELAdsInitializer.initialize(
             cfg, tlpgame.analytics, tlpgame.iab,
             timing: timing,
@@ -149,7 +147,7 @@ namespace Assets.Code.Init {
           GC.Collect();
           return res;
         },
-        logName: "tlpads", log: log
+        name: "tlpads", log: log
       );
       // A value of 0 starts ads at startup. Any other value leaves ads.tryInit to a later level
       // load.
@@ -163,7 +161,7 @@ namespace Assets.Code.Init {
       // casts of gameData and gameConfig must match the flavor, or they throw
       // InvalidCastException.
       switch (FKRsGeneratedBuildInfo.flavor) {
-        case GameFlavor.advanced:
+        case GameFlavor.ADVANCED:
           var gameConfigAdvanced = gameConfig.mapVal(c => (AdvancedGameConfig)c);
           yield return MainControllerAdvanced.init(
             stageReporting,
@@ -176,7 +174,7 @@ namespace Assets.Code.Init {
             lorvarelConfig, gameConfigAdvanced, dialogFactory
           );
           break;
-        case GameFlavor.pony:
+        case GameFlavor.PONY:
           var gameConfigPony = gameConfig.mapVal(c => (PonyGameConfig)c);
           yield return MainControllerPony.init(
             stageReporting,

@@ -1,6 +1,5 @@
 using System.Collections;
 using Assets.Code.GameType;
-using Assets.Code.Init.InitSubsystems;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using com.beltelor.LORVARELLib.Reactive;

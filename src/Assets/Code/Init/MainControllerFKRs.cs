@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
-using Assets.Code.Init.InitSubsystems;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Factories;
 using Assets.Code.Screens.Unlock;

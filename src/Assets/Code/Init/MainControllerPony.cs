@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Immutable;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
-using Assets.Code.Init.InitSubsystems;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Factories;
 using Assets.Code.Screens.Unlock;
@@ -53,7 +52,7 @@ namespace Assets.Code.Init {
             gameConfigBase
           ),
         (analytics, selectedWorld, adsPart) =>
-          ScreensInitPartPony.create(
+          ScreensInitPartPony.a(
             gameData, unlockedAll, modelsInitPart.wModels, screens, rateUs, additionalButtonsPanel, selectedWorld,
             isLevelTestMode, adsPart, menuTerrain, buyWholeGameScreens, analytics, iab, batchOpt,
             lorvarelConfig, gameConfig, dialogFactory

@@ -12,7 +12,6 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Utilities;
-using Assets.Code.Factories;
 using Assets.Code.GameType;
 using Assets.Code.Models;
 using Assets.Code.Screens;

@@ -5,16 +5,11 @@ using System.Linq;
 using Assets.Code.Configuration;
 using Assets.Code.Currency;
 using Assets.Code.GameType;
-using Assets.Code.Init.Subsystems;
-using Assets.Code.Leaderboards;
 using Assets.Code.Models;
-using Assets.Code.Scenes.World_map.entities.boats.common;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
-using Assets.Code.Screens.IAPShop;
-using Assets.Code.Screens.IAPShop.RestorePurchases;
 using Assets.Code.Screens.Unlock;
 using Assets.Code.Screens.enums;
 using Assets.Code.Utils;
@@ -22,7 +17,6 @@ using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Configuration;
-using com.beltelor.LORVARELGame.Localization;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Algorithms;
 using com.beltelor.LORVARELLib.Android;
@@ -32,11 +26,10 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
-using DeltaDNA.messaging.util;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using RectExts = Utils.RectExts;
+using Screen = Assets.Code.Screens.Screen;
 
 namespace Assets.Code.Init {
   public class ScreensInitPart {
@@ -452,7 +445,7 @@ namespace Assets.Code.Init {
 
       // Declared before assignment so the lambda can unsubscribe itself on the first
       // Level.onLevelStart. Without this, every later level start would run the handler again.
-      Action<Level> loadHandler = null;
+      Act<Level> loadHandler = null;
       loadHandler = _ => {
         Level.onLevelStart -= loadHandler;
         // levelsLoaded is bumped only in afterLevelLoad, so this counts the load in progress. With

@@ -1,7 +1,6 @@
 using System;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
-using Assets.Code.Scene;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -9,7 +8,6 @@ using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using System.Collections;
-using com.beltelor.LORVARELGame.Purchases.Requests;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 

@@ -1,10 +1,6 @@
 using com.beltelor.LORVARELLib.Data;
-using Newtonsoft.Json;
 using com.beltelor.LORVARELLib.Extensions;
-using Assets.Code.Models.Structure;
 using System;
-using Assets.Code.RewardQueue;
-using Assets.Code.RewardQueue.Conditions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using JetBrains.Annotations;

@@ -1,4 +1,3 @@
-using Assets.Code.Collections;
 using Assets.Code.Models;
 using Assets.Code.Screens.Forwarded;
 using com.beltelor.LORVARELLib.Reactive;
