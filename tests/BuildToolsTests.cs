@@ -83,7 +83,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Equal(new[] {AdMob, Firebase, GooglePlayServices}, resolved.Select(p => p.type).OrderBy(t => t.ToString()));
 
     Assert.Contains("Can't find part MoPub", left(AppParts.resolveDependencies(all, new[] {MoPub})).Single());
-    var broken = all.Append(mk(Kidoz, AppPart.Kind.Standalone, new[] {Batch}));
+    var broken = all.Append(mk(Kidoz, AppPart.Kind.Standalone, new[] {AppPartType.Batch}));
     Assert.Contains("Can't find part Batch", left(AppParts.resolveDependencies(broken, new[] {Kidoz})).Single());
   }
 
