@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Batch {
+namespace BatchSdk {
   /// <summary>What a redeemed code gives: the references of its features.</summary>
   public class Offer {
     public readonly string code;

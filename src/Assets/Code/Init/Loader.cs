@@ -309,7 +309,7 @@ namespace Assets.Code.Init {
         gameConfigCfgSrc.flatMap(cfgSrc => parseConfig(cfgSrc, cfg => {
           switch (FKRsGeneratedBuildInfo.flavor) {
             case GameFlavor.PRODUCTION:
-              return new FKRsGameConfig(cfg);
+              return (GameConfigBase) new FKRsGameConfig(cfg);
             case GameFlavor.ADVANCED:
               return new AdvancedGameConfig(cfg);
             case GameFlavor.PONY:

@@ -1,4 +1,4 @@
-using Batch;
+using BatchSdk;
 using com.beltelor.LORVARELLib.Functional;
 
 namespace com.beltelor.LORVARELGame {
