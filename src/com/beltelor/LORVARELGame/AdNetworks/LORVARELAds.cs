@@ -17,7 +17,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     bool showBanner();
     void hideBanner();
     bool networkInitialized(AdNetwork network);
-    /// <summary>Turns the ads off for good (no-ads bought).</summary>
+    /// <summary>
+    /// Turns banners and interstitials off for good (something bought), and the offerwall where the
+    /// config says so; rewarded ads stay, as the player asks for them.
+    /// </summary>
     void suicide();
     bool suicided { get; }
     Future<Option<LorvarelOfferwall>> offerwall { get; }
