@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
+using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Components.DebugConsole {
   /// <summary>
@@ -27,12 +28,26 @@ namespace com.beltelor.LORVARELLib.Components.DebugConsole {
 
     public DConsoleRegistrar registrarFor(string name) { return new DConsoleRegistrar(this, name); }
 
+    /// <summary>Registers the entries afresh through onShow, then shows the console.</summary>
+    public void show() {
+      entries.Clear();
+      foreach (var handler in onShow.handlers.ToArray()) handler(this);
+      DConsoleView.show(entries);
+    }
+
     /// <summary>
-    /// Emits when the regions of a width x height grid of the screen are tapped in the order of
-    /// `sequence` (region index = row * width + column).
+    /// Shows the console and emits when the regions of a width x height grid of the screen are
+    /// tapped in the order of `sequence` (see DSequenceDetector).
     /// </summary>
     public static IObservable<Unit> registerDebugSequence(object mouseData, int width, int height, int[] sequence) {
-      return new Subject<Unit>();
+      var invoked = new Subject<Unit>();
+      var go = new GameObject("DConsole sequence");
+      Object.DontDestroyOnLoad(go);
+      go.AddComponent<DSequenceDetector>().init(width, height, sequence, () => {
+        instance.show();
+        invoked.push(F.unit);
+      });
+      return invoked;
     }
 
     internal void add(string registrar, string name, Fn<object> run) {
