@@ -27,4 +27,18 @@ public class DebugConsoleTests {
     Assert.Equal(1, invoked);
     Assert.NotNull(onScreen("DConsole"));
   }
+
+  [Fact]
+  public void entriesRegisteredOnShowRunWhenPressedAndShowWhatTheyReturn() {
+    Engine.reset();
+    var count = 0;
+    DConsole.instance.onShow += dc => dc.registrarFor("Test").register("Count", () => ++count);
+    DConsole.instance.show();
+    Engine.click(onScreen("Count"));
+    Engine.click(onScreen("Count"));
+    Assert.Equal("Count: 2", onScreen("Count").GetComponent<Text>().text);
+    Engine.click(onScreen("DConsole Close"));
+    Engine.step();
+    Assert.Null(onScreen("DConsole"));
+  }
 }
