@@ -93,7 +93,7 @@ namespace Example {
         backButton = prefab<RectTransform>("Back"),
         settingsButton = prefab<RectTransform>("Settings")
       };
-      if (gameData is DataForGameTypeFKR fkr) fkr.currencyModule = currencyModule(fkr.currencyModule.buyCoins.Count);
+      if (gameData is DataForGameTypeFKR fkr) currencyModule(fkr.currencyModule);
 
       var screens = (ScreensBinding) child(main, "Screens", typeof(ScreensBinding));
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))
@@ -111,23 +111,23 @@ namespace Example {
         apply(p.Value, typeof(ScreensBinding).GetField(p.Name).GetValue(screens));
     }
 
-    static DataForGameTypeFKR.CurrencyModule currencyModule(int coinPacks) => new DataForGameTypeFKR.CurrencyModule {
-      currencyManager = prefab<GlobalCurrency>("Coins"),
-      buyCoinsScreen = prefab<BuyCoinsScreen>("BuyCoins", s => {
+    static void currencyModule(DataForGameTypeFKR.CurrencyModule m) {
+      m.currencyManager = prefab<GlobalCurrency>("Coins");
+      m.buyCoinsScreen = prefab<BuyCoinsScreen>("BuyCoins", s => {
         fill(s.gameObject);
-        for (var i = 0; i < coinPacks; i++) {
+        for (var i = 0; i < m.buyCoins.Count; i++) {
           var button = (BuyCoinsButton) child(s.buyCoinsDialog, "pack" + (i + 1), typeof(BuyCoinsButton));
           fill(button.gameObject);
           s.buyCoinsDialog.buyCoinsButtons.Add(button);
         }
-      }),
-      buyBoxScreen = prefab<BuyBoxScreen>("BuyBox"),
-      lotteryScreen = prefab<LotteryScreen>("Lottery", s => {
+      });
+      m.buyBoxScreen = prefab<BuyBoxScreen>("BuyBox");
+      m.lotteryScreen = prefab<LotteryScreen>("Lottery", s => {
         s.targets = Enumerable.Range(1, 3).Select(i => child(s, "target" + i, typeof(RectTransform)).transform).ToArray();
         s.prefab = prefab<LotteryBoxBinding>("LotteryBox");
-      }),
-      lotteryButton = prefab<BuyBoxButton>("BoxButton")
-    };
+      });
+      m.lotteryButton = prefab<BuyBoxButton>("BoxButton");
+    }
 
     /// <summary>Fills empty serialized fields three levels deep (each pass fills two).</summary>
     static void fill(GameObject go) {
