@@ -8,10 +8,13 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.GoogleAnalytics.Implementations;
+using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Android.Bindings.Firebase.Analytics;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Data;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Configuration;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using Xunit;
 
@@ -54,46 +57,69 @@ public class AnalyticsTests {
     public void Dispose() { listener.Close(); }
   }
 
+  static LORVARELConfig config() {
+    var dir = AppContext.BaseDirectory;
+    while (!Directory.Exists(Path.Combine(dir, "stubs", "services"))) dir = Path.GetDirectoryName(dir);
+    var json = File.ReadAllText(Path.Combine(dir, "stubs/services/config/tlpgame-27.json"));
+    return new LORVARELConfig(Config.parseJson(json).rightValue.get, F.none<GeocodeResult>(), "noads");
+  }
+
   [Fact]
-  public void hitsReachTheCollectUrlWithTheBaseDimensionsAndMirrorToFirebase() {
+  public void hitsGetTheConfigsDimensionsOnceItArrivesAndMirrorToFirebase() {
+    Assert.Same(GAClientNoOpImpl.instance, LORVARELGameAnalytics.analytics);
     Engine.reset();
     Application.platform = RuntimePlatform.Android;
     try {
       using (var collector = new Collector()) {
-        var client = GAClient.withBaseDimensions(
-          new MultiGAClient(
-            GAClient.withDefaultReferrer(
-              new GAClientImpl(new[] {"UA-1", "UA-2"}, "client", "app", "1.0", collector.url),
-              GAReferrer.fromQueryString("utm_source=store&utm_campaign=launch%20day&other=x")
-            ),
-            new FirebaseGAClientAdapter(FirebaseUserId.create("client").rightValue.get, 5.minutes(), Log.defaultLogger)
-          ),
-          new Dictionary<IDimension, string> {{new GADimension(1, "base"), "base"}, {new GADimension(2, "b"), "b"}}
+        Promise<LORVARELConfig> configP;
+        var analytics = new LORVARELAnalytics(
+          new GAClientImpl(new[] {"UA-1", "UA-2"}, "client", "app", "1.0", collector.url),
+          Future<LORVARELConfig>.async(out configP)
         );
-        client.Event(new GAEvent(
-          "Button", "Click", "Play", 3, new Dictionary<IDimension, string> {{new GADimension(2, "own"), "own"}}
-        ));
-        client.AppView(new GAAppView("Preload screen"));
-        client.Timing(new GATiming("loading", "total", 120));
-
-        var hits = Enumerable.Range(0, 6).Select(_ => collector.next()).ToLookup(h => h["t"]);
-        var evt = hits["event"].ToArray();
-        Assert.Equal(new[] {"UA-1", "UA-2"}, evt.Select(h => h["tid"]).OrderBy(s => s));
+        analytics.Event(new GAEvent("Button", "Click", "Play", 3));
+        var before = new[] {collector.next(), collector.next()};
+        Assert.Equal(new[] {"UA-1", "UA-2"}, before.Select(h => h["tid"]).OrderBy(s => s));
         Assert.Equal(
           new Dictionary<string, string> {
             {"v", "1"}, {"cid", "client"}, {"an", "app"}, {"av", "1.0"}, {"t", "event"}, {"tid", "UA-1"},
-            {"ec", "Button"}, {"ea", "Click"}, {"el", "Play"}, {"ev", "3"}, {"cd1", "base"}, {"cd2", "own"},
-            {"cs", "store"}, {"cn", "launch day"}
+            {"ec", "Button"}, {"ea", "Click"}, {"el", "Play"}, {"ev", "3"}
           },
-          evt.Single(h => h["tid"] == "UA-1")
+          before.Single(h => h["tid"] == "UA-1")
         );
-        var view = hits["screenview"].First();
-        Assert.Equal(new[] {"Preload screen", "base", "b"}, new[] {view["cd"], view["cd1"], view["cd2"]});
-        Assert.False(view.ContainsKey("cs"));
-        var timing = hits["timing"].First();
-        Assert.Equal(new[] {"loading", "total", "120", "base"}, new[] {timing["utc"], timing["utv"], timing["utt"], timing["cd1"]});
+
+        configP.complete(config());
+        analytics.Event(new GAEvent("Link clicked", "url", dimensions: new Dictionary<IDimension, string> {
+          {new GADimension(1, "own"), "own"}, {new GADimension(2, "more"), "more"}
+        }));
+        analytics.AppView(new GAAppView("Preload screen"));
+        analytics.Timing(new GATiming("loading", "total", 120));
+        var after = Enumerable.Range(0, 6).Select(_ => collector.next()).ToLookup(h => h["t"]);
+        var evt = after["event"].First();
+        Assert.Equal(new[] {"own", "more"}, new[] {evt["cd1"], evt["cd2"]});
+        var view = after["screenview"].First();
+        Assert.Equal(new[] {"Preload screen", "tlpgame-27"}, new[] {view["cd"], view["cd1"]});
+        var timing = after["timing"].First();
+        Assert.Equal(new[] {"loading", "total", "120", "tlpgame-27"}, new[] {timing["utc"], timing["utv"], timing["utt"], timing["cd1"]});
       }
     }
     finally { Application.platform = RuntimePlatform.LinuxEditor; }
+  }
+
+  [Fact]
+  public void aDefaultReferrerGoesOnEventsWithoutOne() {
+    using (var collector = new Collector()) {
+      var client = GAClient.withDefaultReferrer(
+        new GAClientImpl(new[] {"UA-1"}, "client", "app", "1.0", collector.url),
+        GAReferrer.fromQueryString("utm_source=store&utm_campaign=launch%20day&other=x")
+      );
+      client.Event(new GAEvent("a", "b"));
+      var hit = collector.next();
+      Assert.Equal(new[] {"store", "launch day"}, new[] {hit["cs"], hit["cn"]});
+      Assert.False(hit.ContainsKey("other"));
+      client.Event(new GAEvent("a", "b", referrer: GAReferrer.fromQueryString("utm_source=ad").some()));
+      hit = collector.next();
+      Assert.Equal("ad", hit["cs"]);
+      Assert.False(hit.ContainsKey("cn"));
+    }
   }
 }
