@@ -1,4 +1,4 @@
-// Stands in for the Android device behind Unity's Java bridge: the Java classes the code names, written in C#. It has no country, no install referrer, and a Play licensing service that answers every check NOT_LICENSED.
+// Stands in for the Android device behind Unity's Java bridge: the Java classes the code names, written in C#. It has no country, no known location, no install referrer, and a Play licensing service that answers every check NOT_LICENSED.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +19,8 @@ namespace UnityEngine {
       {"android.os.Bundle", typeof(Bundle)},
       {"com.google.android.vending.licensing.ILicensingService$Stub", typeof(LicensingStub)},
       {"com.google.android.vending.licensing.ResultListener", typeof(ResultListener)},
-      {"com.google.firebase.analytics.FirebaseAnalytics", typeof(FirebaseAnalytics)}
+      {"com.google.firebase.analytics.FirebaseAnalytics", typeof(FirebaseAnalytics)},
+      {"com.beltelor.LORVARELGame.LORVARELBridge", typeof(GameBridge)}
     };
 
     /// <summary>Android calls back on its own threads (main looper, binder), never on Unity's.</summary>
@@ -125,6 +126,11 @@ namespace UnityEngine {
       public void logEvent(string name, Bundle parameters) {
         lock (events) events.Add(new KeyValuePair<string, Bundle>(name, parameters));
       }
+    }
+
+    /// <summary>The game's own Android side: the device knows no location.</summary>
+    class GameBridge {
+      public static string countryCodeFromLastKnownLocation() { return null; }
     }
 
     class LicensingStub {
