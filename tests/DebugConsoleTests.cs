@@ -1,4 +1,11 @@
+using System.Collections.Immutable;
 using System.Linq;
+using com.beltelor.GoogleAnalytics.Implementations;
+using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Utilities;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,15 +35,28 @@ public class DebugConsoleTests {
     Assert.NotNull(onScreen("DConsole"));
   }
 
+  static string press(string name) {
+    Engine.click(onScreen(name));
+    return onScreen(name).GetComponent<Text>().text;
+  }
+
   [Fact]
-  public void entriesRegisteredOnShowRunWhenPressedAndShowWhatTheyReturn() {
+  public void theSequenceOpensTheGamesConsoleWhoseEntriesShowTheirValuesAndRun() {
     Engine.reset();
-    var count = 0;
-    DConsole.instance.onShow += dc => dc.registrarFor("Test").register("Count", () => ++count);
-    DConsole.instance.show();
-    Engine.click(onScreen("Count"));
-    Engine.click(onScreen("Count"));
-    Assert.Equal("Count: 2", onScreen("Count").GetComponent<Text>().text);
+    Promise<LORVARELConfig> config;
+    new LORVARELGame(
+      false, Future<LORVARELConfig>.async(out config), TLPIAB.EditorInitData.instance,
+      GAClientNoOpImpl.instance, new Timing(_ => { }), ImmutableArray<string>.Empty
+    );
+    tap(0, 1, 3, 1, 0, 2, 3, 2, 3);
+    Assert.Equal("App Version: editor", press("App Version"));
+    press("adNetworkLogging=True");
+    Assert.Equal("adNetworkLogging?: True", press("adNetworkLogging?"));
+    PlayerPrefs.SetInt("kept", 1);
+    for (var i = 0; i < 4; i++) press("Clear PlayerPrefs");
+    Assert.True(PlayerPrefs.HasKey("kept"));
+    Assert.Equal("Clear PlayerPrefs: PlayerPrefs erased", press("Clear PlayerPrefs"));
+    Assert.False(PlayerPrefs.HasKey("kept"));
     Engine.click(onScreen("DConsole Close"));
     Engine.step();
     Assert.Null(onScreen("DConsole"));
