@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Example {
   /// <summary>
   /// Starts the game as Unity would: `[fkrs|advanced|pony] [--platform editor|android|ios]`. Prints the
-  /// loader's stages, then the screen; reads `click NAME`, `wait SECONDS` and `quit` from stdin and
+  /// loader's stages, then the screen; reads `click NAME`, `tap X Y` (a tap at that screen pixel, origin bottom left), `wait SECONDS` and `quit` from stdin and
   /// prints the screen after each. Logs go to stderr.
   /// </summary>
   public static class Program {
@@ -52,11 +52,17 @@ namespace Example {
           if (!Host.click(parts[1])) Console.WriteLine($"Nothing named '{parts[1]}' to click on screen.");
           Engine.runFor(.5f);
         }
+        else if (parts[0] == "tap" && parts.Length == 2 && parts[1].Split(' ') is var xy && xy.Length == 2
+          && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+          && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)) {
+          Engine.tap(x, y);
+          Engine.runFor(.5f);
+        }
         else if (parts[0] == "wait" && parts.Length == 2
           && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds))
           Engine.runFor(seconds);
         else if (parts[0].Length > 0) {
-          Console.WriteLine("Commands: click NAME, wait SECONDS, quit");
+          Console.WriteLine("Commands: click NAME, tap X Y, wait SECONDS, quit");
           continue;
         }
         Console.WriteLine($"> {command.Trim()}");

@@ -1,11 +1,8 @@
-using System.Collections.Immutable;
+using System;
+using System.IO;
 using System.Linq;
-using com.beltelor.GoogleAnalytics.Implementations;
-using com.beltelor.LORVARELGame;
-using com.beltelor.LORVARELGame.Configuration;
-using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Utilities;
+using Assets;
+using Example;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,14 +39,12 @@ public class DebugConsoleTests {
 
   [Fact]
   public void theSequenceOpensTheGamesConsoleWhoseEntriesShowTheirValuesAndRun() {
-    Engine.reset();
-    Promise<LORVARELConfig> config;
-    new LORVARELGame(
-      false, Future<LORVARELConfig>.async(out config), TLPIAB.EditorInitData.instance,
-      GAClientNoOpImpl.instance, new Timing(_ => { }), ImmutableArray<string>.Empty
-    );
+    Host.setup(GameFlavor.PRODUCTION, RuntimePlatform.LinuxEditor, Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+    Host.start();
+    Assert.True(Engine.runUntil(() => !Host.loading && Host.activeScreen != null, 60));
     tap(0, 1, 3, 1, 0, 2, 3, 2, 3);
     Assert.Equal("App Version: editor", press("App Version"));
+    Assert.Equal("Add coins: 2500", press("Add coins"));
     press("adNetworkLogging=True");
     Assert.Equal("adNetworkLogging?: True", press("adNetworkLogging?"));
     PlayerPrefs.SetInt("kept", 1);
