@@ -23,7 +23,7 @@ namespace Assets.Code
     internal class PonyCar : Car
     {
         [HeaderAttribute("Pony stuff")]
-        [SerializeField] private Spine.Unity.SkeletonAnimation ponyAnimation;
+        [SerializeField] private global::Spine.Unity.SkeletonAnimation ponyAnimation;
         [SpineAnimation]
         public string runAnimation;
         [SpineAnimation]
