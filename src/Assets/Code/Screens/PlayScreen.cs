@@ -11,7 +11,37 @@ namespace Assets.Code.Screens {
     readonly Subject<LevelCompletedData> _finished = new Subject<LevelCompletedData>();
     public IObservable<LevelCompletedData> finished => _finished;
 
+    public enum PlayState { PLAYING, FINISHED }
+    readonly RxRef<PlayState> _state = new RxRef<PlayState>(PlayState.PLAYING);
+    public IRxVal<PlayState> state => _state;
+
+    /// <summary>What the player asks of the car in one physics step.</summary>
+    public struct CarInput {
+      public readonly bool accelerate, goBack;
+      public readonly float tilt;
+
+      public CarInput(bool accelerate, bool goBack, float tilt) {
+        this.accelerate = accelerate;
+        this.goBack = goBack;
+        this.tilt = tilt;
+      }
+    }
+
+    static PlayScreen initialized;
+    static Act<PlayScreen> waitingForInit;
+
+    /// <summary>Runs now if a play screen is already initialized, else on the next init.</summary>
+    public static void onPlayScreenInitialized(Act<PlayScreen> act) {
+      if (initialized) act(initialized);
+      else waitingForInit += act;
+    }
+
     public Screen init(BaseCar car, Option<CarSprites> carSprites, WorldBinding world, string label, LevelId levelId) {
+      _state.value = PlayState.PLAYING;
+      initialized = this;
+      var waiting = waitingForInit;
+      waitingForInit = null;
+      waiting?.Invoke(this);
       return this;
     }
   }
