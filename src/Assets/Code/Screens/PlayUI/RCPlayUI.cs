@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Game.Lib;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Concurrent;

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Assets.Code.Screens.PlayUI {
+  /// <summary>A button that counts as pressed while a pointer holds it down.</summary>
+  public class PedalButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
+    public bool pressed { get; private set; }
+
+    public void OnPointerDown(PointerEventData eventData) { pressed = true; }
+    public void OnPointerUp(PointerEventData eventData) { pressed = false; }
+  }
+}
