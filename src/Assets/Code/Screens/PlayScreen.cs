@@ -7,6 +7,8 @@ namespace Assets.Code.Screens {
   /// <summary>The screen over a running level; tells when the level ends.</summary>
   public class PlayScreen : Screen {
     public new Camera camera;
+    public PlayUI.PlayUI controls;
+    Car playedCar;
 
     readonly Subject<LevelCompletedData> _finished = new Subject<LevelCompletedData>();
     public IObservable<LevelCompletedData> finished => _finished;
@@ -38,11 +40,20 @@ namespace Assets.Code.Screens {
 
     public Screen init(BaseCar car, Option<CarSprites> carSprites, WorldBinding world, string label, LevelId levelId) {
       _state.value = PlayState.PLAYING;
+      if (playedCar) Destroy(playedCar.gameObject);
+      playedCar = car is Car carPrefab ? Instantiate(carPrefab) : null;
+      if (playedCar) playedCar.init(true);
       initialized = this;
       var waiting = waitingForInit;
       waitingForInit = null;
       waiting?.Invoke(this);
       return this;
+    }
+
+    public void FixedUpdate() {
+      if (!playedCar || _state.value != PlayState.PLAYING) return;
+      var input = controls.fixedUpdateControls();
+      playedCar.updatePhysicsInner(input.accelerate, input.goBack, input.tilt);
     }
   }
 }
