@@ -1,0 +1,49 @@
+using System.IO;
+using System.Linq;
+using Assets;
+using Assets.Code.Screens;
+using com.beltelor.LORVARELLib.Components.DebugConsole;
+using Example;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The FKRs edition started on the device platforms, as `--platform android|ios` starts it.</summary>
+[Collection("Engine")]
+public class PlatformTests : System.IDisposable {
+  public void Dispose() {
+    Application.platform = RuntimePlatform.LinuxEditor;
+    Application.isEditor = true;
+    // The game registers its console entries on the one console; the device ones read other values.
+    DConsole.instance.onShow = new DConsole.OnShow();
+  }
+
+  static void start(RuntimePlatform platform) {
+    Host.setup(GameFlavor.PRODUCTION, platform, Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));
+    Host.start();
+    Assert.True(Engine.runUntil(() => !Host.loading && Host.activeScreen != null, 60),
+      "the start screen did not show: " + string.Join("\n", Engine.errors));
+  }
+
+  static bool onScreen(string name) => Engine.onScreen().Any(go => go.name.Replace("(Clone)", "") == name);
+
+  [Fact]
+  public void R2_androidStartsOnTheDeviceStandIn() {
+    start(RuntimePlatform.Android);
+    Engine.runFor(1);
+    Assert.IsType<StartScreen>(Host.activeScreen);
+    Assert.Equal(new[] {"[ERROR] Null or empty android public key!"}, Engine.errors);
+  }
+
+  [Fact]
+  public void M2_iosShowsRestorePurchasesInSettingsAndRestores() {
+    start(RuntimePlatform.IPhonePlayer);
+    Assert.True(Host.click("Settings"));
+    Engine.runFor(.5f);
+    Assert.IsType<SettingsScreen>(Host.activeScreen);
+    Assert.True(onScreen("restorePurchases"), Host.screen());
+    Assert.True(Host.click("restorePurchases"));
+    Engine.runFor(1);
+    Assert.IsType<SettingsScreen>(Host.activeScreen);
+    Assert.Empty(Engine.errors);
+  }
+}
