@@ -19,6 +19,7 @@ public class PlatformTests : System.IDisposable {
 
   static void start(RuntimePlatform platform) {
     Host.setup(GameFlavor.PRODUCTION, platform, Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));
+    DConsole.instance.onShow = new DConsole.OnShow();
     Host.start();
     Assert.True(Engine.runUntil(() => !Host.loading && Host.activeScreen != null, 60),
       "the start screen did not show: " + string.Join("\n", Engine.errors));
@@ -32,6 +33,23 @@ public class PlatformTests : System.IDisposable {
     Engine.runFor(1);
     Assert.IsType<StartScreen>(Host.activeScreen);
     Assert.Equal(new[] {"[ERROR] Null or empty android public key!"}, Engine.errors);
+    // The debug console's Android entries ask the device; it knows no country and no referrer.
+    foreach (var r in new[] {0, 1, 3, 1, 0, 2, 3, 2, 3}) {
+      Engine.tap(UnityEngine.Screen.width * (r % 2 * 2 + 1) / 4f, UnityEngine.Screen.height * (3 - r / 2 * 2) / 4f);
+      Engine.step();
+    }
+    var entries = new[] {"SIM Country code", "Network Country code", "Phone Country code",
+      "Last Known Location Country Code", "Install Referrer", "Install GAReferrer"};
+    Assert.Equal(new[] {
+      "SIM Country code: None", "Network Country code: None", "Phone Country code: None",
+      "Last Known Location Country Code: Future.Completed(Right(None))", "Install Referrer: None",
+      "Install GAReferrer: None"
+    }, entries.Select(name => {
+      var entry = Engine.onScreen().First(go => go.name == name);
+      Engine.click(entry);
+      return entry.GetComponent<UnityEngine.UI.Text>().text;
+    }));
+    Assert.Single(Engine.errors);
   }
 
   [Fact]
