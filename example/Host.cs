@@ -12,6 +12,7 @@ using Assets.Code.GameType;
 using Assets.Code.Init;
 using Assets.Code.Models;
 using Assets.Code.Screens;
+using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Coins;
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Forwarded;
@@ -100,6 +101,9 @@ namespace Example {
         f.SetValue(screens, child(screens, f.Name, f.FieldType));
       link(screens.carSelect, "screenPrefab", prefab<CarSelectScreen>("CarSelect"));
       main.screens = screens;
+      child(screens.settings, "sound", typeof(SoundToggle));
+      child(screens.settings, "music", typeof(MusicToggle));
+      ((AccelerometerToggle) child(screens.settings, "tilt", typeof(AccelerometerToggle))).enablesAccelerometer = true;
       main.additionalButtonsPanel = (RectTransform) child(main, "Buttons", typeof(RectTransform));
       main.canvasForeground = (RectTransform) child(main, "Foreground", typeof(RectTransform));
       main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion");

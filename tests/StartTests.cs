@@ -29,7 +29,7 @@ public class StartTests {
     "Starting the music...", "Sweeping the track...", "Ready!"
   };
 
-  static List<string> start(int coins = 0) {
+  internal static List<string> start(int coins = 0) {
     Host.setup(GameFlavor.PRODUCTION, RuntimePlatform.LinuxEditor, Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));
     PlayerPrefs.SetInt("currency-total", coins);
     Host.start();
@@ -42,14 +42,14 @@ public class StartTests {
     return statuses;
   }
 
-  static Screen click(string name) {
+  internal static Screen click(string name) {
     Assert.True(Host.click(name), $"nothing named {name} on screen");
     Engine.runFor(.5f);
     return Host.activeScreen;
   }
 
   /// <summary>A world that is neither bought nor unlocked for today.</summary>
-  static string lockedWorld() =>
+  internal static string lockedWorld() =>
     Engine.onScreen().First(go => go.GetComponent<Text>()?.text.EndsWith("(locked)") == true).name;
 
   static bool onScreen(string name) => Engine.onScreen().Any(go => go.name.Replace("(Clone)", "") == name);

@@ -24,6 +24,9 @@ namespace OnePF {
     internal static void purchaseFailed(int code, string e) { answers.Enqueue(() => purchaseFailedEvent?.Invoke(code, e)); }
     internal static void consumePurchaseSucceeded(Purchase p) { answers.Enqueue(() => consumePurchaseSucceededEvent?.Invoke(p)); }
 
+    // Lives across scene loads, as the plugin's manager does.
+    void Awake() => DontDestroyOnLoad(gameObject);
+
     // Answers given while these are delivered wait for the next frame.
     void Update() {
       for (var n = answers.Count; n > 0; n--) answers.Dequeue()();
