@@ -6,6 +6,7 @@ using Assets.Code.Screens.Unlock;
 using Example;
 using OnePF;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Screen = Assets.Code.Screens.Screen;
@@ -57,6 +58,18 @@ public class MenuTests {
     Assert.IsType<CarUnlockScreen>(click(firstLocked()));
     click("Back");
     Assert.IsType<LevelSelectScreenForwarder>(click("Jeep"));
+  }
+
+  [Fact]
+  public void M5_aLockedLevelCannotBePlayedAndAnUnlockedOneLoadsItsScene() {
+    StartTests.start();
+    click("start");
+    click("hills");
+    click("Jeep");
+    Assert.IsType<LevelSelectScreenForwarder>(click("level 2"));
+    click("level 1");
+    Assert.True(SceneManager.GetSceneByName("hills-1").isLoaded);
+    Assert.False(SceneManager.GetSceneByName("hills-2").isLoaded);
   }
 
   [Fact]
