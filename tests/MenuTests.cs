@@ -101,7 +101,7 @@ public class MenuTests {
     StartTests.start();
     click("start");
     OpenIAB.nextPurchaseSucceeds();
-    click("_buyAllContent");
+    click("buyAll");
     answerGate(true);
     Engine.runFor(1);
     Assert.IsType<WorldSelectScreen>(Host.activeScreen);

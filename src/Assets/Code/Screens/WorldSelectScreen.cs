@@ -12,9 +12,8 @@ namespace Assets.Code.Screens {
   /// <summary>A button per world; locked worlds say so.</summary>
   public class WorldSelectScreen : Screen, IHasBuyWholeGameButton {
     [SerializeField] UIClickForwarder worldButton;
-    [SerializeField] UIClickForwarder _buyAllContent;
     public UIClickForwarder buyAll;
-    public UIClickForwarder buyAllContent => _buyAllContent;
+    public UIClickForwarder buyAllContent => buyAll;
 
     readonly Subject<WorldModel> _worldClick = new Subject<WorldModel>();
     public IObservable<WorldModel> worldClick => _worldClick;
