@@ -97,6 +97,22 @@ public class MenuTests {
   }
 
   [Fact]
+  public void U2_aPaidCarLeadsToLevelSelectAndStaysUnlocked() {
+    StartTests.start();
+    click("start");
+    click("hills");
+    var car = firstLocked();
+    click(car);
+    OpenIAB.nextPurchaseSucceeds();
+    click("buyOneItem");
+    answerGate(true);
+    Engine.runFor(1);
+    Assert.IsType<LevelSelectScreenForwarder>(Host.activeScreen);
+    click("Back");
+    Assert.DoesNotContain(car, Host.screen());
+  }
+
+  [Fact]
   public void U5_theFullGameUnlocksEveryWorldAndCar() {
     StartTests.start();
     click("start");
