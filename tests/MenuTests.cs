@@ -33,12 +33,14 @@ public class MenuTests {
   public void M2_settingsTogglesAreSavedAndCloseGoesBackOnce() {
     StartTests.start();
     Assert.IsType<SettingsScreen>(click("Settings"));
+    var music = Object.FindObjectOfType<Main>().backgroundAudio;
+    Assert.True(music.isPlaying);
     try {
       click("sound");
       click("music");
       click("tilt");
       Assert.Equal(new[] {0, 0, 1}, new[] {"sounds-enabled", "music-enabled", "accelerometer-controls"}.Select(k => PlayerPrefs.GetInt(k)));
-      Assert.False(Object.FindObjectOfType<Main>().backgroundAudio.isPlaying);
+      Assert.False(music.isPlaying);
     } finally {
       Settings.soundsEnabled.value = Settings.musicEnabled.value = true;
       Settings.accelerometerControls.value = false;
