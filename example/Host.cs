@@ -11,6 +11,7 @@ using Assets.Code.Currency;
 using Assets.Code.GameType;
 using Assets.Code.Init;
 using Assets.Code.Models;
+using Assets.Code.Pony;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Coins;
@@ -20,6 +21,8 @@ using Assets.Code.Screens.Lottery;
 using Assets.Code.Screens.Unlock;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELLib.Components;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -67,6 +70,7 @@ namespace Example {
 
     static void buildMain(JsonElement data) {
       var main = new GameObject("Main").AddComponent<Main>();
+      UnityEngine.Object.DontDestroyOnLoad(main);
       var cars = data.GetProperty("cars").EnumerateArray().ToDictionary(
         c => c.GetProperty("name").GetString(),
         c => prefab<CarSprites>(c.GetProperty("name").GetString(), car => apply(c, car))
@@ -95,6 +99,7 @@ namespace Example {
         settingsButton = prefab<RectTransform>("Settings")
       };
       if (gameData is DataForGameTypeFKR fkr) currencyModule(fkr.currencyModule);
+      if (gameData is DataForGameTypePony pony) ponyParts(pony, data);
 
       var screens = (ScreensBinding) child(main, "Screens", typeof(ScreensBinding));
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))
@@ -131,6 +136,38 @@ namespace Example {
         s.prefab = prefab<LotteryBoxBinding>("LotteryBox");
       });
       m.lotteryButton = prefab<BuyBoxButton>("BoxButton");
+    }
+
+    /// <summary>The customise screen (its tab, colour and item buttons) and the pony that runs the levels, one skeleton for both.</summary>
+    static void ponyParts(DataForGameTypePony pony, JsonElement data) {
+      var slots = data.GetProperty("pony").GetProperty("slots").EnumerateArray().Select(s => s.GetString());
+      var skeleton = new SkeletonDataAsset {
+        name = "Pony", skeletonData = new SkeletonData(slots.Select(s => new SlotData(s, new Attachment(s))).ToArray())
+      };
+      Func<Component, SkeletonAnimation> animation = parent => {
+        var a = (SkeletonAnimation) child(parent, "pony", typeof(SkeletonAnimation));
+        a.gameObject.AddComponent<MeshFilter>();
+        a.gameObject.AddComponent<MeshRenderer>();
+        a.skeletonDataAsset = skeleton;
+        return a;
+      };
+      var screen = data.GetProperty("ponyScreen");
+      pony.ponyScreenPrefab = prefab<PonyCustomizeScreen>("Customize", s => {
+        apply(screen, s);
+        PonyTabButton button(JsonElement j) => (PonyTabButton) child(s, j.GetProperty("button").GetString(), typeof(PonyTabButton));
+        foreach (var (tab, j) in s.tabs.Zip(screen.GetProperty("tabs").EnumerateArray())) tab.button = button(j);
+        foreach (var (color, j) in s.colors.Zip(screen.GetProperty("colors").EnumerateArray())) color.button = button(j);
+        link(s, "pony", animation(s));
+        link(s, "itemsParent", child(s, "items", typeof(RectTransform)));
+        // The badges' art is a label here.
+        link(s, "itemButtonPrefab", prefab<PonyItemButton>("Item", b => {
+          fill(b.gameObject);
+          foreach (var (badge, text) in new[] {(b.equippedImage, "worn"), (b.getFreeImage, "free with an ad"), (b.getPremiumImage, "full game")})
+            badge.AddComponent<Text>().text = text;
+        }));
+      });
+      var car = prefab<Transform>("Pony", t => link(t.gameObject.AddComponent(typeof(Car).Assembly.GetType("Assets.Code.PonyCar")), "ponyAnimation", animation(t)));
+      foreach (var world in pony.worlds) world.carPhysics = car.GetComponent<Car>();
     }
 
     /// <summary>Fills empty serialized fields three levels deep (each pass fills two).</summary>

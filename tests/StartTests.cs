@@ -29,8 +29,8 @@ public class StartTests {
     "Starting the music...", "Sweeping the track...", "Ready!"
   };
 
-  internal static List<string> start(int coins = 0, GameFlavor flavor = GameFlavor.PRODUCTION) {
-    Host.setup(flavor, RuntimePlatform.LinuxEditor, Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));
+  internal static List<string> start(int coins = 0, GameFlavor flavor = GameFlavor.PRODUCTION, string prefs = null) {
+    Host.setup(flavor, RuntimePlatform.LinuxEditor, prefs ?? Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));
     PlayerPrefs.SetInt("currency-total", coins);
     Host.start();
     var statuses = new List<string>();

@@ -18,6 +18,8 @@ namespace Spine {
 
   public class Attachment {
     public string Name { get; }
+    // What draws it: the atlas region's page material.
+    public object RendererObject { get; set; }
     public Attachment(string name) { Name = name; }
   }
 
@@ -38,7 +40,8 @@ namespace Spine {
   public class Slot {
     public SlotData data;
     public Attachment attachment;
-    internal Color dark = Color.white, light = Color.white;
+    public Color dark { get; private set; } = Color.white;
+    public Color light { get; private set; } = Color.white;
 
     internal Slot(SlotData data) { this.data = data; attachment = data.attachment; }
 

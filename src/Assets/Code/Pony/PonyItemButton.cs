@@ -1,5 +1,4 @@
 using Assets.Code.Screens;
-using Assets.Code.Screens.Event_structs;
 using Assets.Code.Screens.Events;
 using Assets.Code.Sounds;
 using Assets.Code.Spine;

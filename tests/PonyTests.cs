@@ -1,0 +1,92 @@
+using System.Linq;
+using Assets;
+using Assets.Code;
+using Assets.Code.Screens;
+using Example;
+using OnePF;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The Pony edition, started and clicked through as a player would.</summary>
+[Collection("Engine")]
+public class PonyTests {
+  static Assets.Code.Screens.Screen click(string name) => StartTests.click(name);
+
+  static PonyCustomizeScreen customise(string prefs = null) {
+    StartTests.start(flavor: GameFlavor.PONY, prefs: prefs);
+    return Assert.IsType<PonyCustomizeScreen>(click("start"));
+  }
+
+  [Fact]
+  public void S1_M1_M3_ponyStartsAndPlayLeadsThroughTheCustomiseScreenToLevelSelect() {
+    StartTests.start(flavor: GameFlavor.PONY);
+    Assert.IsType<StartScreen>(Host.activeScreen);
+    Assert.False(SceneManager.GetSceneByName("Loader").isLoaded);
+    Assert.IsType<PonyCustomizeScreen>(click("start"));
+    Assert.IsType<WorldSelectScreen>(click("play"));
+    Assert.IsType<LevelSelectScreenForwarder>(click("meadow"));
+    Assert.Empty(Engine.errors);
+  }
+
+  [Fact]
+  public void Y1_anItemChosenByTabAndColourIsKeptAndWornByThePonyInALevel() {
+    var sky = customise().colors[2];
+    click("hair");
+    click("sky");
+    Assert.Contains("plaukai_1, plaukai_2, plaukai_3 (full game)", Host.screen());
+    click("plaukai_2");
+    Assert.Contains("plaukai_1, plaukai_2 (worn)", Host.screen());
+
+    customise(PlayerPrefs.file);
+    click("play");
+    click("meadow");
+    click("1");
+    Assert.True(Engine.runUntil(() => Object.FindObjectOfType<Car>() != null, 10), string.Join("\n", Engine.errors));
+    var slots = Object.FindObjectOfType<Car>().GetComponentsInChildren<SkeletonAnimation>(false).Single().Skeleton.Slots.ToDictionary(s => s.Data.Name);
+    Assert.Null(slots["plaukai_1"].Attachment);
+    Assert.NotNull(slots["plaukai_2"].Attachment);
+    Assert.Equal((sky.colorDark, sky.colorLight), (slots["plaukai_2"].dark, slots["plaukai_2"].light));
+  }
+
+  [Fact]
+  public void Y1_U2_aLockedItemOffersTheFullGameThroughTheGateUnpaidFailsPaidUnlocksIt() {
+    customise();
+    click("hair");
+    Assert.IsType<ParentalGateScreen>(click("plaukai_3"));
+    MenuTests.answerGate(true);
+    Engine.runFor(1);
+    Assert.Contains("Purchase failed", Host.screen());
+    Assert.IsType<PonyCustomizeScreen>(click("Close"));
+    OpenIAB.nextPurchaseSucceeds();
+    click("plaukai_3");
+    MenuTests.answerGate(true);
+    Engine.runFor(1);
+    Assert.IsType<PonyCustomizeScreen>(click("Back"));
+    click("plaukai_3");
+    Assert.Contains("plaukai_3 (worn), play", Host.screen());
+  }
+
+  [Fact]
+  public void Y1_aFreeItemOffersTheFullGameUntilAdsAreUpThenComesWithARewardedAdAndStaysUnlocked() {
+    customise();
+    click("eyes");
+    Assert.IsType<ParentalGateScreen>(click("akis_3"));
+    click("Back");
+    click("play");
+    click("meadow");
+    click("1");
+    click("Back");
+    click("1"); // the second level load starts the ads
+    Engine.runFor(1);
+    click("Back");
+    click("Back");
+    Assert.IsType<PonyCustomizeScreen>(click("Back"));
+    click("akis_3");
+    click("Yes");
+    Assert.Contains("akis_3 (worn)", Host.screen());
+    click("akis_1");
+    Assert.Contains("akis_1 (worn), akis_2, akis_3, play", Host.screen());
+  }
+}
