@@ -67,6 +67,7 @@ namespace Example {
 
     static void buildMain(JsonElement data) {
       var main = new GameObject("Main").AddComponent<Main>();
+      UnityEngine.Object.DontDestroyOnLoad(main.gameObject);
       var cars = data.GetProperty("cars").EnumerateArray().ToDictionary(
         c => c.GetProperty("name").GetString(),
         c => prefab<CarSprites>(c.GetProperty("name").GetString(), car => apply(c, car))
@@ -113,7 +114,46 @@ namespace Example {
       main.offerwall.gameObject.SetActive(false);
       foreach (var p in data.GetProperty("screens").EnumerateObject())
         apply(p.Value, typeof(ScreensBinding).GetField(p.Name).GetValue(screens));
+      if (gameData is DataForGameTypeAdvanced advanced) advancedScreens(advanced, screens);
     }
+
+    /// <summary>
+    /// The Advanced edition's level select (level buttons with stars, the level info and fuel refill
+    /// panels) and level finished screen; goal checks and stars carry a mark, as their art would show.
+    /// </summary>
+    static void advancedScreens(DataForGameTypeAdvanced data, ScreensBinding screens) {
+      var icons = prefab<Assets.Code.Advanced.AchievementIcons>("AchievementIcons", i => link(i, "byType",
+        Enum.GetNames(typeof(WorldBinding.AchievementType)).Select(n => new Sprite {name = n}).ToArray()));
+      void goals(Component screen) {
+        fill(screen.gameObject);
+        foreach (var a in screen.GetComponentsInChildren<AchievementInfoBinding>(true)) {
+          a.iconPack = icons;
+          mark(a.checkActive, "✓");
+          if (a is AchievementInfoEndLevelBinding e) mark(e.checkGotPreviously, "✓ before");
+        }
+      }
+      var levelSelect = prefab<LevelSelectScreenAdvanced>("LevelSelect", s => {
+        var panel = child(s, "levels", typeof(Assets.Code.Screens.ScreenElements.LevelSelectPanelBase));
+        var button = (LevelButtonAdvanced) child(panel, "level", typeof(LevelButtonAdvanced));
+        link(panel, "levelButton", button);
+        link(s, "levelSelectPanel", panel);
+        goals(s);
+        foreach (var star in new[] {button.star1, button.star2, button.star3, button.specialStar}) mark(star.gameObject, "★");
+      });
+      foreach (var world in data.worlds) world.levelSelectScreenPrefab = levelSelect;
+      link(screens.levelFinished, "advanced", prefab<LevelFinishedScreenAdvanced>("LevelFinishedAdvanced", s => {
+        goals(s);
+        // A won level shows its time, best time and record; a lost one says so.
+        object field(Type t, string name) => t.GetField(name, FIELDS).GetValue(s);
+        foreach (var f in new[] {"timeText", "bestTime", "levelLabel", "newRecord", "levelFailed"})
+          ((Component) field(typeof(LevelFinishedScreenAdvanced), f)).transform.SetParent(
+            ((GameObject) field(typeof(LevelFinishedScreenBase), f == "levelFailed" ? "lostGO" : "wonGO")).transform, false);
+        mark(((Component) field(typeof(LevelFinishedScreenAdvanced), "newRecord")).gameObject, "New record!");
+        foreach (var star in s.GetComponentsInChildren<StarWithParticlesBinding>(true)) star.animation.transform.localScale = Vector3.zero;
+      }));
+    }
+
+    static void mark(GameObject go, string text) => ((Text) child(go.transform, go.name, typeof(Text))).text = text;
 
     static void currencyModule(DataForGameTypeFKR.CurrencyModule m) {
       m.currencyManager = prefab<GlobalCurrency>("Coins");

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Code {
-  class LevelButtonAdvanced : LevelButton {
+  public class LevelButtonAdvanced : LevelButton {
     public Image star1;
     public Image star2;
     public Image star3;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Configuration;
@@ -27,7 +28,9 @@ namespace Assets.Code.Init {
   public class ScreensInitPartAdvanced : ScreensInitPart {
     public readonly DataForGameTypeAdvanced gameData;
     public readonly AdvancedGameModel model;
-    public readonly Screens.Forwarded.LevelSelectScreenAdvanced levelSelect;
+    /// <summary>The selected world's level select screen (each world has its own).</summary>
+    public Screens.Forwarded.LevelSelectScreenAdvanced levelSelect =>
+      (Screens.Forwarded.LevelSelectScreenAdvanced) screens.levelSelect.currentScreen;
     public readonly bool isLevelTestMode;
 
     public ScreensInitPartAdvanced(
@@ -56,9 +59,6 @@ namespace Assets.Code.Init {
       this.gameData = gameData;
       this.isLevelTestMode = isLevelTestMode;
 
-      // The cast requires the level select binding to hold a LevelSelectScreenAdvanced; any other
-      // screen type throws here, during construction.
-      levelSelect = (Screens.Forwarded.LevelSelectScreenAdvanced) screens.levelSelect.currentScreen;
       model = new AdvancedGameModel(gameConfig.mapVal(c => c.advancedSettings), gameData);
     }
 
@@ -66,9 +66,12 @@ namespace Assets.Code.Init {
       base.init();
       // Inactive children are included (true), so elements on hidden screens also receive the
       // model.
-      var advancedScreenElements = screens.allScreens.SelectMany(screen => screen.GetComponentsInChildren<IAdvancedScreenElement>(true));
+      var advancedScreenElements = screens.allScreens.SelectMany(screen => screen.GetComponentsInChildren<IAdvancedScreenElement>(true)).ToList();
       // This runs after base.init(), so the model is handed out only once the base setup is done.
       foreach (var advancedScreenElement in advancedScreenElements) advancedScreenElement.initAdvanced(model);
+      // A world's level select screen is made when the world is first selected; it gets the model then.
+      var initialized = new HashSet<IAdvancedScreenElement>(advancedScreenElements);
+      selectedWorld.subscribe(_ => { if (initialized.Add(levelSelect)) levelSelect.initAdvanced(model); });
     }
 
     protected override void onLevelCompleted(LevelCompletedData data) {
@@ -123,7 +126,7 @@ namespace Assets.Code.Init {
 
     protected override void nextLevel() {
       // Return to level select first, so the info panel for the next level opens on that screen.
-      sc.back();
+      sc.backTo(screens.levelSelect);
       levelSelect.showLevelInfoPanel((LevelId) selectedLevelNumber.next);
     }
 

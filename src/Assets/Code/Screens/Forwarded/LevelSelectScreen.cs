@@ -33,6 +33,15 @@ namespace Assets.Code.Screens.Forwarded {
     readonly Subject<LevelId> advancedPlayClick = new Subject<LevelId>();
 
     LevelId selectedLevelId;
+    AdvancedGameModel model;
+
+    /// <summary>The refill panel counts down to the next unit of fuel while the tank is not full.</summary>
+    void Update() {
+      if (model == null || !gasRefillPanel.gameObject.activeSelf) return;
+      var seconds = UnityEngine.Mathf.Max(0, (float) model.timeTillRefill().TotalSeconds);
+      gasRefillPanel.timeUntilRefill.text =
+        model.currentFuel.value < model.maxFuel ? LevelFinishedScreenAdvanced.timeFormat(seconds, false) : "";
+    }
 
     /// <summary>
     /// Panels start hidden; the play button pushes the level last chosen through
@@ -115,6 +124,7 @@ namespace Assets.Code.Screens.Forwarded {
     /// player is looking at it.
     /// </summary>
     public void initAdvanced(AdvancedGameModel model) {
+      this.model = model;
       gasRefillPanel.freeRefillEnabled(model.freeRefills);
       model.currentFuel.subscribe(fuel => {
         if (fuel >= model.maxFuel) {

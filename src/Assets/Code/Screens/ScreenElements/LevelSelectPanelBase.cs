@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Assets.Code.Models;
 using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
@@ -24,9 +25,12 @@ namespace Assets.Code.Screens.ScreenElements {
         button.uiClick().subscribe(_ => _levelButtonClick.push(levelId));
         buttons.Add(button);
       }
-      world.levelsCompleted.subscribe(_ => {
+      Act<Unit> refresh = _ => {
         for (var i = 0; i < buttons.Count; i++) buttons[i].setWorld(world, new LevelId(i));
-      });
+      };
+      world.levelsCompleted.subscribe(_ => refresh(F.unit));
+      // A level's stars are saved after its completion count, and announced then.
+      world.anyLevelCompletedObs.subscribe(refresh);
     }
   }
 }
