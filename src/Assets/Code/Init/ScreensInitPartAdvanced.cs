@@ -29,8 +29,7 @@ namespace Assets.Code.Init {
     public readonly DataForGameTypeAdvanced gameData;
     public readonly AdvancedGameModel model;
     /// <summary>The selected world's level select screen (each world has its own).</summary>
-    public Screens.Forwarded.LevelSelectScreenAdvanced levelSelect =>
-      (Screens.Forwarded.LevelSelectScreenAdvanced) screens.levelSelect.currentScreen;
+    public Screens.Forwarded.LevelSelectScreenAdvanced levelSelect { get; private set; }
     public readonly bool isLevelTestMode;
 
     public ScreensInitPartAdvanced(
@@ -59,6 +58,9 @@ namespace Assets.Code.Init {
       this.gameData = gameData;
       this.isLevelTestMode = isLevelTestMode;
 
+      // The cast requires the level select binding to hold a LevelSelectScreenAdvanced; any other
+      // screen type throws here, during construction.
+      levelSelect = (Screens.Forwarded.LevelSelectScreenAdvanced) screens.levelSelect.currentScreen;
       model = new AdvancedGameModel(gameConfig.mapVal(c => c.advancedSettings), gameData);
     }
 
@@ -71,7 +73,10 @@ namespace Assets.Code.Init {
       foreach (var advancedScreenElement in advancedScreenElements) advancedScreenElement.initAdvanced(model);
       // A world's level select screen is made when the world is first selected; it gets the model then.
       var initialized = new HashSet<IAdvancedScreenElement>(advancedScreenElements);
-      selectedWorld.subscribe(_ => { if (initialized.Add(levelSelect)) levelSelect.initAdvanced(model); });
+      selectedWorld.subscribe(_ => {
+        levelSelect = (Screens.Forwarded.LevelSelectScreenAdvanced) screens.levelSelect.currentScreen;
+        if (initialized.Add(levelSelect)) levelSelect.initAdvanced(model);
+      });
     }
 
     protected override void onLevelCompleted(LevelCompletedData data) {
