@@ -126,6 +126,16 @@ namespace UnityEngine {
       return send<IPointerClickHandler>(go, h => h.OnPointerClick(data)) || down || up;
     }
 
+    // A pointer held down on `go` while frames run for `seconds`, then lifted.
+    public static bool hold(GameObject go, float seconds) {
+      if (!isLive(go)) return false;
+      var data = new PointerEventData();
+      var down = send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+      runFor(seconds);
+      send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+      return down;
+    }
+
     static bool send<H>(GameObject go, Action<H> action) {
       for (var t = go.transform; t != null; t = t.parent) {
         var handlers = t.gameObject.components.Where(c => c is H && c.enabledCalled).Cast<H>().ToArray();

@@ -11,6 +11,7 @@ namespace UnityEngine {
     public static Vector2 one { get { return new Vector2(1, 1); } }
     public float sqrMagnitude { get { return x * x + y * y; } }
     public float magnitude { get { return (float) Math.Sqrt(sqrMagnitude); } }
+    public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 
     public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
     public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -188,6 +189,10 @@ namespace UnityEngine {
     public static float Sin(float f) { return (float) Math.Sin(f); }
     public static float Cos(float f) { return (float) Math.Cos(f); }
     public static float Atan2(float y, float x) { return (float) Math.Atan2(y, x); }
+    public static float DeltaAngle(float current, float target) {
+      var d = (target - current) % 360;
+      return d > 180 ? d - 360 : d <= -180 ? d + 360 : d;
+    }
     public static int RoundToInt(float f) { return (int) Math.Round(f); }
     public static int CeilToInt(float f) { return (int) Math.Ceiling(f); }
     public static int FloorToInt(float f) { return (int) Math.Floor(f); }
