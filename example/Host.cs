@@ -17,12 +17,14 @@ using Assets.Code.Screens.Coins;
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.Lottery;
+using Assets.Code.Screens.PlayUI;
 using Assets.Code.Screens.Unlock;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELLib.Components;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Screen = Assets.Code.Screens.Screen;
 
 namespace Example {
@@ -45,8 +47,10 @@ namespace Example {
       Engine.addScene("Main", () => buildMain(edition.RootElement));
       foreach (var world in edition.RootElement.GetProperty("worlds").EnumerateArray()) {
         var prefix = world.GetProperty("prefix").GetString();
-        for (var n = 1; n <= world.GetProperty("numberOfLevels").GetInt32(); n++)
-          Engine.addScene($"{prefix}-{n}", () => new GameObject("Level").AddComponent<Level>());
+        for (var n = 1; n <= world.GetProperty("numberOfLevels").GetInt32(); n++) {
+          var number = n;
+          Engine.addScene($"{prefix}-{n}", () => buildLevel(edition.RootElement, number));
+        }
       }
     }
 
@@ -65,6 +69,45 @@ namespace Example {
       JsonUtility.FromJsonOverwrite(File.ReadAllText(dataFile("loader")), loader);
     }
 
+    /// <summary>
+    /// A level scene: its `Level` and, when the edition's data has level n's layout (`levels`, the same for
+    /// every world), the ground (a Ferr2D terrain's edge collider through `ground`'s points) and the finish
+    /// line at x = `finish`.
+    /// </summary>
+    static void buildLevel(JsonElement data, int number) {
+      var level = new GameObject("Level").AddComponent<Level>();
+      if (!data.TryGetProperty("levels", out var levels) || levels.GetArrayLength() < number) return;
+      var layout = levels[number - 1];
+      apply(layout, level);
+      var ground = new GameObject("Ground", typeof(Ferr2DT_PathTerrain), typeof(EdgeCollider2D));
+      ground.GetComponent<EdgeCollider2D>().points = layout.GetProperty("ground").EnumerateArray().Select(vector).ToArray();
+      level.worldBindingLp = (WorldBindingLevelPart) child(level, "Level part", typeof(WorldBindingLevelPart));
+      var finish = level.worldBindingLp.finishLine = new GameObject("Finish").transform;
+      finish.position = new Vector3(layout.GetProperty("finish").GetSingle(), 0);
+    }
+
+    static Vector2 vector(JsonElement xy) => new Vector2(xy[0].GetSingle(), xy[1].GetSingle());
+
+    /// <summary>The car that every world drives (`car`): a body with a box and wheels hung on it, on their layers.</summary>
+    static BaseCar car(JsonElement data) => prefab<Car>("Car", car => {
+      apply(data, car);
+      Rigidbody2D part(string name, JsonElement json, TypeSafe.Layer layer, Type collider) {
+        var go = new GameObject(name, typeof(Rigidbody2D), collider) {layer = (int) layer};
+        go.transform.SetParent(car.transform, false);
+        go.transform.localPosition = vector(json.GetProperty("position"));
+        return go.GetComponent<Rigidbody2D>();
+      }
+      var body = data.GetProperty("body");
+      car.body = part("Body", body, SRLayers.Body, typeof(BoxCollider2D));
+      car.body.GetComponent<BoxCollider2D>().size = vector(body.GetProperty("size"));
+      car.wheels = data.GetProperty("wheels").EnumerateArray().Select(w => {
+        var wheel = part("Wheel", w, SRLayers.Wheel, typeof(CircleCollider2D));
+        wheel.GetComponent<CircleCollider2D>().radius = w.GetProperty("radius").GetSingle();
+        wheel.gameObject.AddComponent<HingeJoint2D>().connectedBody = car.body;
+        return wheel;
+      }).ToArray();
+    });
+
     static void buildMain(JsonElement data) {
       var main = new GameObject("Main").AddComponent<Main>();
       var cars = data.GetProperty("cars").EnumerateArray().ToDictionary(
@@ -78,11 +121,13 @@ namespace Example {
       var game = data.GetProperty("game");
       apply(game, gameData);
       gameData.cars = game.GetProperty("soldCars").EnumerateArray().Select(n => cars[n.GetString()]).ToArray();
+      var carPhysics = data.TryGetProperty("car", out var carData) ? car(carData) : null;
       gameData.worlds = data.GetProperty("worlds").EnumerateArray().Select(w => {
         var world = (WorldBinding) child(gameData, "World " + w.GetProperty("prefix").GetString(), typeof(WorldBinding));
         apply(w, world);
         world.cars = w.GetProperty("carNames").EnumerateArray().Select(n => cars[n.GetString()]).ToArray();
         world.levelSelectScreenPrefab = prefab<LevelSelectScreen>("LevelSelect");
+        world.carPhysics = carPhysics;
         return world;
       }).ToArray();
       gameData.gamePrefabs = new DataForGameType.GamePrefabs {
@@ -100,6 +145,16 @@ namespace Example {
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))
         f.SetValue(screens, child(screens, f.Name, f.FieldType));
       link(screens.carSelect, "screenPrefab", prefab<CarSelectScreen>("CarSelect"));
+      screens.play.controls = (StandardPlayUI) child(screens.play, "controls", typeof(StandardPlayUI));
+      link(screens.levelFinished, "normal", prefab<LevelFinishedScreen>("LevelFinished", s => {
+        var winnings = (WinningsBox) child(s, "winningsBox", typeof(WinningsBox));
+        fill(winnings.gameObject);
+        link(s, "winningsBox", winnings);
+        link(s, "box", winnings.box);
+        fill(s.gameObject);
+        foreach (var t in s.GetComponentsInChildren<Transform>(true).Where(t => t.name == "wonGO" || t.name == "lostGO"))
+          t.gameObject.AddComponent<Text>().text = t.name == "wonGO" ? "Level complete!" : "Level failed";
+      }));
       main.screens = screens;
       child(screens.settings, "sound", typeof(SoundToggle));
       child(screens.settings, "music", typeof(MusicToggle));
@@ -113,6 +168,8 @@ namespace Example {
       main.offerwall.gameObject.SetActive(false);
       foreach (var p in data.GetProperty("screens").EnumerateObject())
         apply(p.Value, typeof(ScreensBinding).GetField(p.Name).GetValue(screens));
+      // The main scene's objects outlive the level scenes, which load in single mode.
+      Object.DontDestroyOnLoad(main.gameObject);
     }
 
     static void currencyModule(DataForGameTypeFKR.CurrencyModule m) {
@@ -169,7 +226,7 @@ namespace Example {
 
     static string label(GameObject go) => go.name.Replace("(Clone)", "");
 
-    static bool clickable(GameObject go) => go.GetComponent<UIClickForwarder>() != null;
+    static bool clickable(GameObject go) => go.GetComponent<UIClickForwarder>() != null || go.GetComponent<PedalButton>() != null;
 
     /// <summary>Presses the clickable object of that name (or showing that text) on screen, dialogs first.</summary>
     public static bool click(string name) {
@@ -177,6 +234,12 @@ namespace Example {
       var inDialog = buttons.Where(b => owner(b) is DialogBinding).ToList();
       var target = find(inDialog, name) ?? (inDialog.Count > 0 ? null : find(buttons, name));
       return target != null && Engine.click(target);
+    }
+
+    /// <summary>Holds the pointer down on the button of that name (as `click` finds it) for that many seconds.</summary>
+    public static bool hold(string name, float seconds) {
+      var target = find(Engine.onScreen().Where(clickable).ToList(), name);
+      return target != null && Engine.hold(target, seconds);
     }
 
     static GameObject find(List<GameObject> buttons, string name) =>

@@ -28,7 +28,7 @@ using Xunit;
 // Ads started as InitializationController starts them on a device: from the parsed tlpgame config, on Android.
 [Collection("Engine")]
 public class AdsTests : IDisposable {
-  class RecordingGA : IGAClient {
+  internal class RecordingGA : IGAClient {
     public readonly List<GAEvent> events = new List<GAEvent>();
     public void Event(GAEvent e) { events.Add(e); }
     public void AppView(GAAppView v) { }

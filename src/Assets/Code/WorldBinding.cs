@@ -44,7 +44,7 @@ namespace Assets.Code {
     public AudioMixerGroup backgroundAudioGroup;
     public LevelSelectScreen levelSelectScreenPrefab;
     public Sprite levelButtonImage, lockIcon, lockIconLevelSelect;
-    public TextStyle levelNumberStyle;
+    public TextStyle levelNumberStyle, levelFinishTopStyle, levelFinishMiddleStyle;
     public LevelAchievements[] achievements;
 
     /// <summary>Gives every level an achievements entry, so levels without goals read as empty ones.</summary>

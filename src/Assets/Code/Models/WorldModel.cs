@@ -130,9 +130,9 @@ namespace Assets.Code.Models {
       }
 
       public Option<AdvancedLevelResult> levelCompleted(LevelNumber levelNumber, LevelCompletedData data) {
-        // Only a level number beyond the stored count counts as a first completion, so replays
-        // skip these events.
-        if (levelNumber.value > levelsCompleted.value) {
+        // Only a won level number beyond the stored count counts as a first completion, so replays
+        // and lost runs skip these events.
+        if (data.won && levelNumber.value > levelsCompleted.value) {
           analytics.Event(new GAEvent(
             "Level-v2", "Completed first time", getLevelLabel(levelNumber)
           ));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Configuration;
 using Assets.Code.Models;
-using Assets.Code.Networking;
 using Assets.Code.Screens.Events;
 using Assets.Code.Sounds;
 using com.beltelor.LORVARELLib.Concurrent;
