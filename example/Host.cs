@@ -111,7 +111,10 @@ namespace Example {
       ((AccelerometerToggle) child(screens.settings, "tilt", typeof(AccelerometerToggle))).enablesAccelerometer = true;
       main.additionalButtonsPanel = (RectTransform) child(main, "Buttons", typeof(RectTransform));
       main.canvasForeground = (RectTransform) child(main, "Foreground", typeof(RectTransform));
-      main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion");
+      main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion", b => {
+        fill(b.gameObject);
+        b.option.gameObject.AddComponent<Text>();
+      });
       main.splashGo = prefab<Transform>("Splash").gameObject;
       main.smokeGo = prefab<Transform>("Smoke").gameObject;
       fill(main.gameObject);
@@ -268,6 +271,7 @@ namespace Example {
         foreach (var t in textLines) sb.AppendLine($"  {t}");
         if (b.Length > 0) sb.AppendLine($"  buttons: {b}");
       }
+      foreach (var ad in AdSdk.AdSdkSession.showing) sb.AppendLine($"[Ad] {ad.network}: {ad.kind}");
       return sb.ToString();
     }
   }

@@ -53,6 +53,28 @@ public class PlatformTests : System.IDisposable {
   }
 
   [Fact]
+  public void D3_fromTheSecondLevelLoadTheConfiguredNetworksShowABannerOnCarSelectAndARewardedVideo() {
+    start(RuntimePlatform.Android);
+    foreach (var name in new[] {"start", "hills", "Jeep"}) StartTests.click(name);
+    for (var n = 1; n <= 2; n++) {
+      foreach (var name in new[] {"level 1", "Back", "Back"}) StartTests.click(name);
+      // Ads start at the second level load, as the game config says.
+      Assert.Equal(n == 2, Engine.runUntil(() => Host.screen().Contains("[Ad] revmob: Banner"), 1));
+      StartTests.click("Jeep");
+    }
+    StartTests.click("Back");
+    StartTests.click("Back");
+    Assert.DoesNotContain("[Ad]", Host.screen());
+    // Billing is off on Android (no store key): nothing to buy, no no-ads button; the rewarded video unlocks.
+    StartTests.click(StartTests.lockedWorld());
+    Assert.False(onScreen("buyOneItem") || onScreen("noAds"));
+    Assert.True(Host.click("watchAd"));
+    Assert.Contains("[Ad] revmob: Rewarded", Host.screen());
+    Assert.True(Engine.runUntil(() => Host.activeScreen is CarSelectScreenForwarder, 3));
+    Assert.Single(Engine.errors);
+  }
+
+  [Fact]
   public void M2_iosShowsRestorePurchasesInSettingsAndRestores() {
     start(RuntimePlatform.IPhonePlayer);
     Assert.True(Host.click("Settings"));

@@ -12,6 +12,8 @@ namespace AdSdk {
     public static float loadSeconds = 0.3f, showSeconds = 0.5f;
     public static bool fill = true;
     internal static readonly List<Ad> showingAds = new List<Ad>();
+    // What the SDKs show over the game now, for the host to draw.
+    public static IReadOnlyList<Ad> showing => showingAds;
 
     public readonly string network;
 
@@ -102,6 +104,8 @@ namespace AdSdk {
 
     public static void after(float seconds, Action action) {
       if (!instance) {
+        // A new run of the engine: nothing from the last one shows.
+        AdSdkSession.showingAds.Clear();
         var go = new GameObject("Ad SDK");
         DontDestroyOnLoad(go);
         instance = go.AddComponent<AdSdkLoop>();

@@ -9,7 +9,8 @@ namespace com.beltelor.LORVARELLib.Utilities {
         switch (Application.platform) {
           case RuntimePlatform.Android: return AppTargetPlatform.Android;
           case RuntimePlatform.IPhonePlayer: return AppTargetPlatform.iOS;
-          default: return AppTargetPlatform.Other;
+          // The editor plays for the build's target (Unity defines it, UNITY_ANDROID): these builds are Android's.
+          default: return Application.isEditor ? AppTargetPlatform.Android : AppTargetPlatform.Other;
         }
       }
     }
