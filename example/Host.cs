@@ -20,6 +20,7 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.Lottery;
 using Assets.Code.Screens.Unlock;
 using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.BuildTools.Gradle;
 using com.beltelor.LORVARELLib.Components;
 using Spine;
 using Spine.Unity;
@@ -100,6 +101,8 @@ namespace Example {
       };
       if (gameData is DataForGameTypeFKR fkr) currencyModule(fkr.currencyModule);
       if (gameData is DataForGameTypePony pony) ponyParts(pony, data);
+      // The store lists what the build tools publish for this edition.
+      OnePF.OpenIAB.publish(GooglePlay.publishInfoJson(new List<string>(), "", "", 0, gameData.getIaps().Select(i => i.iap)));
 
       var screens = (ScreensBinding) child(main, "Screens", typeof(ScreensBinding));
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))

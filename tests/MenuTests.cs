@@ -60,6 +60,7 @@ public class MenuTests {
     click("Back");
     Assert.IsType<CarSelectScreenForwarder>(click("hills"));
     Assert.IsType<CarUnlockScreen>(click(firstLocked()));
+    Assert.Contains("itemPrice: 0.99 EUR", Host.screen());
     click("Back");
     Assert.IsType<LevelSelectScreenForwarder>(click("Jeep"));
   }

@@ -1,12 +1,14 @@
-// Stands in for the OpenIAB billing plugin's store records: the inventory (which holds nothing), sku details and purchases.
+// Stands in for the OpenIAB billing plugin's store records: the inventory (the listed skus' details, no purchase), sku details and purchases.
 using System.Collections.Generic;
 using System.Text.Json;
 
 namespace OnePF {
   public class Inventory {
-    public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(); }
+    readonly List<SkuDetails> skus;
+    internal Inventory(List<SkuDetails> skus) { this.skus = skus; }
+    public List<SkuDetails> GetAllAvailableSkus() { return skus; }
     public List<Purchase> GetAllPurchases() { return new List<Purchase>(); }
-    public override string ToString() { return "Inventory[no skus, no purchases]"; }
+    public override string ToString() { return $"Inventory[{skus.Count} skus, no purchases]"; }
   }
 
   public class SkuDetails {

@@ -1,5 +1,7 @@
 // Stands in for the OpenIAB billing plugin: a store where billing is supported, nothing is owned and every purchase answers unpaid.
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 
 namespace OnePF {
@@ -24,7 +26,8 @@ namespace OnePF {
       nextQuery = OK;
       queried.Add(skus);
       log($"queryInventory [{string.Join(", ", skus)}]: {response}");
-      if (response == OK) OpenIABEventManager.queryInventorySucceeded(new Inventory());
+      if (response == OK) OpenIABEventManager.queryInventorySucceeded(new Inventory(
+        skus.Where(listing.ContainsKey).Select(sku => new SkuDetails {Sku = sku, Price = listing[sku]}).ToList()));
       else OpenIABEventManager.queryInventoryFailed($"Error refreshing inventory (querying owned items). {describe(response)}");
     }
 
@@ -43,6 +46,17 @@ namespace OnePF {
 
     // Restores nothing: the store holds no purchase, so no transactionRestored event follows.
     public static void restoreTransactions() { log("restoreTransactions: nothing to restore"); }
+
+    // The store's listing: the skus and prices of the publish info (Google Play's JSON) that the game's build tools write.
+    static readonly Dictionary<string, string> listing = new Dictionary<string, string>();
+    public static void publish(string publishInfoJson) {
+      listing.Clear();
+      foreach (var iap in JsonDocument.Parse(publishInfoJson).RootElement.GetProperty("iaps").EnumerateArray()) {
+        var price = iap.GetProperty("price");
+        var cents = price.GetProperty("cents").GetInt32();
+        listing[iap.GetProperty("sku").GetString()] = $"{cents / 100}.{cents % 100:00} {price.GetProperty("currency").GetString()}";
+      }
+    }
 
     // Test-only (nothing in src or example calls these): the store's answer to the next purchase or query,
     // and the skus of each query that it answered.
