@@ -21,6 +21,7 @@ using Assets.Code.Screens.Lottery;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Screens.Unlock;
 using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.BuildTools.Gradle;
 using com.beltelor.LORVARELLib.Components;
 using Spine;
 using Spine.Unity;
@@ -144,6 +145,8 @@ namespace Example {
       };
       if (gameData is DataForGameTypeFKR fkr) currencyModule(fkr.currencyModule);
       if (gameData is DataForGameTypePony pony) ponyParts(pony, data);
+      // The store lists what the build tools publish for this edition.
+      OnePF.OpenIAB.publish(GooglePlay.publishInfoJson(new List<string>(), "", "", 0, gameData.getIaps().Select(i => i.iap)));
 
       var screens = (ScreensBinding) child(main, "Screens", typeof(ScreensBinding));
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))
@@ -165,7 +168,10 @@ namespace Example {
       ((AccelerometerToggle) child(screens.settings, "tilt", typeof(AccelerometerToggle))).enablesAccelerometer = true;
       main.additionalButtonsPanel = (RectTransform) child(main, "Buttons", typeof(RectTransform));
       main.canvasForeground = (RectTransform) child(main, "Foreground", typeof(RectTransform));
-      main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion");
+      main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion", b => {
+        fill(b.gameObject);
+        b.option.gameObject.AddComponent<Text>();
+      });
       main.splashGo = prefab<Transform>("Splash").gameObject;
       main.smokeGo = prefab<Transform>("Smoke").gameObject;
       fill(main.gameObject);
@@ -369,6 +375,7 @@ namespace Example {
         foreach (var t in textLines) sb.AppendLine($"  {t}");
         if (b.Length > 0) sb.AppendLine($"  buttons: {b}");
       }
+      foreach (var ad in AdSdk.AdSdkSession.showing) sb.AppendLine($"[Ad] {ad.network}: {ad.kind}");
       return sb.ToString();
     }
   }
