@@ -121,14 +121,23 @@ namespace Example {
         fill(s.gameObject);
         for (var i = 0; i < m.buyCoins.Count; i++) {
           var button = (BuyCoinsButton) child(s.buyCoinsDialog, "pack" + (i + 1), typeof(BuyCoinsButton));
+          button.button = button.gameObject.AddComponent<UIClickForwarder>();
           fill(button.gameObject);
           s.buyCoinsDialog.buyCoinsButtons.Add(button);
         }
       });
       m.buyBoxScreen = prefab<BuyBoxScreen>("BuyBox");
       m.lotteryScreen = prefab<LotteryScreen>("Lottery", s => {
+        s.greatButton = (UIClickForwarder) child(s, "Great", typeof(UIClickForwarder));
+        ((Text) child(s.greatButton, "text", typeof(Text))).text = "Great";
         s.targets = Enumerable.Range(1, 3).Select(i => child(s, "target" + i, typeof(RectTransform)).transform).ToArray();
-        s.prefab = prefab<LotteryBoxBinding>("LotteryBox");
+        s.prefab = prefab<LotteryBoxBinding>("LotteryBox", b => {
+          var car = b.carButton = (CarButtonLottery) child(b, "carButton", typeof(CarButtonLottery));
+          car.priceTextGO = child(car, "price", typeof(RectTransform)).gameObject;
+          car.priceText = (Text) child(car.priceTextGO.transform, "priceText", typeof(Text));
+          car.carNameGO = child(car, "name", typeof(RectTransform)).gameObject;
+          car.carName = (Text) child(car.carNameGO.transform, "carName", typeof(Text));
+        });
       });
       m.lotteryButton = prefab<BuyBoxButton>("BoxButton");
     }

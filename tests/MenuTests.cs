@@ -16,7 +16,7 @@ using Screen = Assets.Code.Screens.Screen;
 public class MenuTests {
   static Screen click(string name) => StartTests.click(name);
 
-  static void answerGate(bool right) {
+  internal static void answerGate(bool right) {
     var q = Host.screen().Split('\n').First(l => l.Contains("questionText:")).Split(':')[1].Split('x', '=');
     var answer = int.Parse(q[0]) * int.Parse(q[1]);
     var wrong = Engine.onScreen().Select(go => go.GetComponent<Text>()?.text).First(t => int.TryParse(t, out var n) && n != answer);

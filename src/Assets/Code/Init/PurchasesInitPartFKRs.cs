@@ -97,8 +97,7 @@ namespace Assets.Code.Init {
             if (!result) return;
 
             sc.changeScreen(buyCoinsScreen);
-            // The success callback is replaced on every prompt, so only the latest world attempt
-            // runs after a coin purchase.
+            // Each way into the coin shop sets what follows a purchase; from here, the world.
             buyCoinsScreen.success = () => {
               sc.back();
               // Coins are checked again after buying, since the pack may still leave the player
@@ -152,7 +151,9 @@ namespace Assets.Code.Init {
       ImmutableArray<IHasBuyWholeGameButton> buyWholeGameScreens, UIClickForwarder noAds, Analytics analytics) {
       base.onBillingSupported(iab, cModels, wModels, unlockScreens, buyWholeGameScreens, noAds, analytics);
       currencyManager.buyCoins.onClick.subscribe(_ => {
-        if (sc.active.value != buyCoinsScreen) sc.changeScreen(buyCoinsScreen);
+        if (sc.active.value == buyCoinsScreen) return;
+        buyCoinsScreen.success = () => sc.back();
+        sc.changeScreen(buyCoinsScreen);
       });
 
       // Buttons and iapCoins are paired by index, so iapCoins must hold at least as many entries
@@ -181,7 +182,6 @@ namespace Assets.Code.Init {
             if (success) {
               // Credits the base amount plus the bonus, for example 100 plus 20 gives 120 coins.
               buyCoinsScreen.coinsAcquired?.Invoke(currentIap.amount + currentIap.extraAmount);
-              buyCoinsScreen.success = () => sc.back();
             } else {
               buyCoinsScreen.failure?.Invoke();
             }

@@ -134,6 +134,7 @@ namespace Assets.Code.Init {
             BuyBoxScreen.notEnoughCoinsDialog(dialogFactory).onComplete(result =>
               {
                 if(result) {
+                  buyCoinsScreen.success = () => sc.back();
                   sc.changeScreen(buyCoinsScreen);
                 }
               });

@@ -57,8 +57,7 @@ namespace Assets.Code.Screens.Lottery {
             
             randomCars.Clear();
 
-            // This expects at least three boxes, because boxes[0..count-1] are indexed directly.
-            var count = System.Math.Min(nonUnlockedCars.Count, 3);
+            var count = System.Math.Min(nonUnlockedCars.Count, boxes.Count);
             for (var i = 0; i < count; ++i) {
                 // Each pick is removed from the pool, so the cars are distinct. With 5 locked
                 // cars, 3 different ones are picked; with 2, only 2 boxes show.
@@ -72,13 +71,16 @@ namespace Assets.Code.Screens.Lottery {
                 prepareBox(boxes[i]);
             }
             
-            for (var i = count; i < 3; ++i) {
+            // A box without a car counts as opened, so the wave skips it and "Great" comes.
+            for (var i = count; i < boxes.Count; ++i) {
+                boxes[i].opened = true;
                 boxes[i].gameObject.SetActive(false);
             }
         }
 
         private void prepareBox(LotteryBoxBinding lotteryBoxBinding) {
             lotteryBoxBinding.opened = false;
+            lotteryBoxBinding.gameObject.SetActive(true);
             lotteryBoxBinding.openingFlash.gameObject.SetActive(false);
             lotteryBoxBinding.openingFlashBang.gameObject.SetActive(false);
             lotteryBoxBinding.carButton.gameObject.SetActive(false);                       
