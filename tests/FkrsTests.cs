@@ -107,7 +107,7 @@ public class FkrsTests {
     StartTests.start(coins: 5);
     Engine.runFor(.5f);  // the shop's own start-up tween
     Assert.IsType<BuyCoinsScreen>(click("buyCoins"));
-    Assert.Contains("pack2 (7000 + 1000 free!)", Host.screen());
+    Assert.Contains("pack2 (7000 + 1000 free! 2.99 EUR)", Host.screen());
     payNextPack("pack2");
     Assert.IsType<StartScreen>(Host.activeScreen);
     coins(8005);
