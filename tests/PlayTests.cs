@@ -51,6 +51,10 @@ public class PlayTests {
     Assert.InRange(PlayerPrefs.GetInt("currency-total"), 1, 5);
     Assert.IsType<PlayScreen>(StartTests.click("next"));
     Assert.True(SceneManager.GetSceneByName("hills-2").isLoaded);
+    // A finished level is not gone back to: back leads from its result to level select.
+    Host.hold("brake", 4);
+    StartTests.click("No");
+    Assert.IsType<LevelSelectScreenForwarder>(StartTests.click("Back"));
   }
 
   [Fact]
@@ -61,7 +65,8 @@ public class PlayTests {
     Host.hold("gas", 7);
     Assert.True(Engine.runUntil(() => shows("home"), 10), Host.screen());
     Assert.IsType<CarSelectScreenForwarder>(StartTests.click("home"));
-    Assert.Equal(1, new[] {"pickup", "monster"}.Count(car => PlayerPrefs.GetInt("car-permanent|fkrs.car." + car) == 1));
+    // One of the world's type's locked cars: the sold ones (the Buggy too) as the world model keeps them.
+    Assert.Equal(1, new[] {"pickup", "monster", "buggy"}.Count(car => PlayerPrefs.GetInt("car-permanent|fkrs.car." + car) == 1));
   }
 
   [Fact]

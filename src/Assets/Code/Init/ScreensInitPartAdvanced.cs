@@ -131,7 +131,7 @@ namespace Assets.Code.Init {
 
     protected override void nextLevel() {
       // Return to level select first, so the info panel for the next level opens on that screen.
-      sc.backTo(screens.levelSelect);
+      sc.back();
       levelSelect.showLevelInfoPanel((LevelId) selectedLevelNumber.next);
     }
 

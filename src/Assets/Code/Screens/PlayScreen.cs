@@ -25,6 +25,9 @@ namespace Assets.Code.Screens {
     float startTime, startX, lastAngle, turned;
     int frames, goClicks, backflips, frontflips;
 
+    /// <summary>A finished level is left for good: back from the screen after it goes to level select.</summary>
+    public override bool recordInHistory => false;
+
     readonly Subject<LevelCompletedData> _finished = new Subject<LevelCompletedData>();
     public IObservable<LevelCompletedData> finished => _finished;
 

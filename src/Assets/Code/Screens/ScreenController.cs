@@ -30,7 +30,9 @@ namespace Assets.Code.Screens {
       foreach (var screen in screens.allScreens) screen.init(events, selectedWorld, analytics, gameConfig);
     }
 
+    /// <summary>A screen is kept once: changing to one left behind goes back to it.</summary>
     public void changeScreen(Screen screen) {
+      if (history.Contains(screen)) { backTo(screen); return; }
       var current = _active.value;
       if (current != screen) {
         current.gameObject.SetActive(false);
