@@ -175,6 +175,10 @@ namespace Example {
       main.splashGo = prefab<Transform>("Splash").gameObject;
       main.smokeGo = prefab<Transform>("Smoke").gameObject;
       fill(main.gameObject);
+      // The redeem line holds the code field and its button.
+      var redeemLine = (GameObject) typeof(SettingsScreen).GetField("redeemCodeLine", FIELDS).GetValue(screens.settings);
+      screens.settings.redeemField.transform.SetParent(redeemLine.transform, false);
+      screens.settings.redeemCode.transform.SetParent(redeemLine.transform, false);
       main.offerwall.gameObject.SetActive(false);
       foreach (var p in data.GetProperty("screens").EnumerateObject())
         apply(p.Value, typeof(ScreensBinding).GetField(p.Name).GetValue(screens));

@@ -80,7 +80,7 @@ public class PlatformTests : System.IDisposable {
     Assert.True(Host.click("Settings"));
     Engine.runFor(.5f);
     Assert.IsType<SettingsScreen>(Host.activeScreen);
-    Assert.True(onScreen("restorePurchases"), Host.screen());
+    Assert.True(onScreen("restorePurchases") && !onScreen("redeemCode"), Host.screen());
     Assert.True(Host.click("restorePurchases"));
     Engine.runFor(1);
     Assert.IsType<SettingsScreen>(Host.activeScreen);
