@@ -92,8 +92,12 @@ namespace Example {
 
     static Vector2 vector(JsonElement xy) => new Vector2(xy[0].GetSingle(), xy[1].GetSingle());
 
-    /// <summary>The car that every world drives (`car`): a body with a box and wheels hung on it, on their layers.</summary>
-    static BaseCar car(JsonElement data) => prefab<Car>("Car", car => {
+    /// <summary>
+    /// The car that every world drives (`car`): a body with a box and wheels hung on it, on their layers; a
+    /// component `type` other than Car (the pony) gets its own parts in `setup`.
+    /// </summary>
+    static Car car(JsonElement data, Type type = null, Action<Car> setup = null) => prefab<Transform>("Car", t => {
+      var car = (Car) t.gameObject.AddComponent(type ?? typeof(Car));
       apply(data, car);
       Rigidbody2D part(string name, JsonElement json, TypeSafe.Layer layer, Type collider) {
         var go = new GameObject(name, typeof(Rigidbody2D), collider) {layer = (int) layer};
@@ -110,7 +114,8 @@ namespace Example {
         wheel.gameObject.AddComponent<HingeJoint2D>().connectedBody = car.body;
         return wheel;
       }).ToArray();
-    });
+      setup?.Invoke(car);
+    }).GetComponent<Car>();
 
     static void buildMain(JsonElement data) {
       var main = new GameObject("Main").AddComponent<Main>();
@@ -125,7 +130,7 @@ namespace Example {
       var game = data.GetProperty("game");
       apply(game, gameData);
       gameData.cars = game.GetProperty("soldCars").EnumerateArray().Select(n => cars[n.GetString()]).ToArray();
-      var carPhysics = data.TryGetProperty("car", out var carData) ? car(carData) : null;
+      var carPhysics = data.TryGetProperty("car", out var carData) && !(gameData is DataForGameTypePony) ? car(carData) : null;
       gameData.worlds = data.GetProperty("worlds").EnumerateArray().Select(w => {
         var world = (WorldBinding) child(gameData, "World " + w.GetProperty("prefix").GetString(), typeof(WorldBinding));
         apply(w, world);
@@ -276,8 +281,14 @@ namespace Example {
             badge.AddComponent<Text>().text = text;
         }));
       });
-      var car = prefab<Transform>("Pony", t => link(t.gameObject.AddComponent(typeof(Car).Assembly.GetType("Assets.Code.PonyCar")), "ponyAnimation", animation(t)));
-      foreach (var world in pony.worlds) world.carPhysics = car.GetComponent<Car>();
+      // The pony runs on the body with its skeleton and its trail (widening with speed) on it.
+      var ponyCar = car(data.GetProperty("car"), typeof(Car).Assembly.GetType("Assets.Code.PonyCar"), c => {
+        link(c, "ponyAnimation", animation(c.body));
+        var trail = (Assets.Code.Components.PonyTrailSizer) child(c.body, "trail", typeof(Assets.Code.Components.PonyTrailSizer));
+        trail.trail = trail.gameObject.AddComponent<TrailRenderer>();
+        apply(data.GetProperty("car").GetProperty("trail"), trail);
+      });
+      foreach (var world in pony.worlds) world.carPhysics = ponyCar;
     }
 
     /// <summary>Fills empty serialized fields three levels deep (each pass fills two).</summary>

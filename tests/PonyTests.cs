@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using Assets;
 using Assets.Code;
 using Assets.Code.Screens;
+using Assets.Code.Screens.PlayUI;
 using Example;
 using OnePF;
 using Spine.Unity;
@@ -48,6 +50,38 @@ public class PonyTests {
     Assert.Null(slots["plaukai_1"].Attachment);
     Assert.NotNull(slots["plaukai_2"].Attachment);
     Assert.Equal((sky.colorDark, sky.colorLight), (slots["plaukai_2"].dark, slots["plaukai_2"].light));
+  }
+
+  [Fact]
+  public void P1_P3_thePonyStandsRunsAndLeapsOffAHillToTheFinishAndHomeLeadsToWorldSelect() {
+    StartTests.start(flavor: GameFlavor.PONY);
+    click("start");
+    click("play");
+    click("meadow");
+    Assert.IsType<PlayScreen>(click("1"));
+    var pony = Object.FindObjectOfType<Car>();
+    var (animation, trail) = (pony.GetComponentsInChildren<SkeletonAnimation>(true).Single(), pony.GetComponentsInChildren<TrailRenderer>(true).Single());
+    Engine.runFor(1);
+    Assert.Equal("idle", animation.AnimationName);
+    Assert.InRange(trail.startWidth, .1f, .12f);
+    // Gas held to the end: the run speeds up and the trail widens with the speed.
+    Engine.onScreen().Single(go => go.name == "gas").GetComponent<PedalButton>().OnPointerDown(null);
+    var seen = new List<string> {"idle"};
+    Assert.True(Engine.runUntil(() => {
+      if (seen.Last() != animation.AnimationName) seen.Add(animation.AnimationName);
+      return Host.screen().Contains("home");
+    }, 10), Host.screen());
+    Assert.Equal(new[] {"idle", "run", "jump", "run"}, seen);
+    Assert.InRange(animation.timeScale, 2, 5);
+    Assert.InRange(trail.startWidth, .4f, .5f);
+    Assert.Contains("Level complete!", Host.screen());
+
+    Assert.IsType<PlayScreen>(click("next"));
+    Host.hold("gas", 7);
+    click("No");
+    Assert.IsType<WorldSelectScreen>(click("home"));
+    Assert.Equal(2, PlayerPrefs.GetInt("completed|meadow"));
+    Assert.Empty(Engine.errors);
   }
 
   [Fact]

@@ -101,5 +101,15 @@ namespace Assets.Code.Init {
     /// This variant supplies no car sprites.
     /// </summary>
     protected override Option<CarSprites> selectedCarSprites => F.none<CarSprites>();
+
+    /// <summary>
+    /// Home on the level finished screen asks for car select, which this variant skips: it goes to
+    /// world select, the screen before level select here.
+    /// </summary>
+    protected override bool handleScreenEventButton(Screens.Events.ScreenEventButton eButton) {
+      if (eButton.button != Screens.Events.ScreenEventButton.ButtonType.CarSelect) return base.handleScreenEventButton(eButton);
+      sc.backTo(screens.worldSelect);
+      return true;
+    }
   }
 }

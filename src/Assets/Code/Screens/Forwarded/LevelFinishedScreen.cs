@@ -313,7 +313,8 @@ namespace Assets.Code.Screens.Forwarded {
       numbers.Clear();
       base.refresh(levelId, data, advancedResult, currencyManager);
 
-      levelWon = data.won;
+      // Only FKRs prepares a prize for a win; elsewhere a win ends as a loss does, without the box.
+      levelWon = data.won && gameConfig is FKRsGameConfig;
       if (levelWon && gameConfig is FKRsGameConfig) {
         var config = ((FKRsGameConfig) gameConfig).levelFinishSettings;
         var EligibleCars = world.carsSkinModels.Where((c) => !c.isUnlocked.value).ToList();
@@ -350,8 +351,8 @@ namespace Assets.Code.Screens.Forwarded {
       // With 8 coins collected, the score counts up to 60.
       numbers.Add(new TimerData(scoreCurrent, data.coins * 5 + 20));
 
-      if (!data.won) {
-        // On a loss levelWon stays false, so Update never shows the box.
+      if (!levelWon) {
+        // On a loss (or a win without a prize) levelWon stays false, so Update never shows the box.
         animationsDone();
       }
       else {
@@ -367,7 +368,7 @@ namespace Assets.Code.Screens.Forwarded {
       // In the editor the styles are applied again every frame, so style changes show while the
       // game runs.
       if (Application.isEditor) workInProgress(world);
-      // The box appears only on a win, and only after every counter has finished.
+      // The box appears only on a win with a prize, and only after every counter has finished.
       if (!levelWon || numbers.Count != 0) return;
 
       if (boxShown) return;
