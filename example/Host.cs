@@ -8,6 +8,7 @@ using System.Text.Json;
 using Assets;
 using Assets.Code;
 using Assets.Code.Currency;
+using Assets.Code.Firefighters;
 using Assets.Code.GameType;
 using Assets.Code.Init;
 using Assets.Code.Models;
@@ -20,6 +21,7 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.Lottery;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Screens.Unlock;
+using Assets.Code.Sounds;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.BuildTools.Gradle;
 using com.beltelor.LORVARELLib.Components;
@@ -53,7 +55,7 @@ namespace Example {
         var prefix = world.GetProperty("prefix").GetString();
         for (var n = 1; n <= world.GetProperty("numberOfLevels").GetInt32(); n++) {
           var number = n;
-          Engine.addScene($"{prefix}-{n}", () => buildLevel(edition.RootElement, number));
+          Engine.addScene($"{prefix}-{n}", () => { buildLevel(edition.RootElement, number); fires(world); });
         }
       }
     }
@@ -90,6 +92,13 @@ namespace Example {
       finish.position = new Vector3(layout.GetProperty("finish").GetSingle(), 0);
     }
 
+    /// <summary>The world's fires (`fires`: their positions), in each of its levels.</summary>
+    static void fires(JsonElement world) {
+      if (!world.TryGetProperty("fires", out var fires)) return;
+      foreach (var xy in fires.EnumerateArray())
+        new GameObject("Fire", typeof(FirefighterFire)).transform.position = vector(xy);
+    }
+
     static Vector2 vector(JsonElement xy) => new Vector2(xy[0].GetSingle(), xy[1].GetSingle());
 
     /// <summary>The car that every world drives (`car`): a body with a box and wheels hung on it, on their layers.</summary>
@@ -108,9 +117,20 @@ namespace Example {
         var wheel = part("Wheel", w, SRLayers.Wheel, typeof(CircleCollider2D));
         wheel.GetComponent<CircleCollider2D>().radius = w.GetProperty("radius").GetSingle();
         wheel.gameObject.AddComponent<HingeJoint2D>().connectedBody = car.body;
+        if (data.TryGetProperty("wheelParticles", out var mud)) wheelParticles(wheel, mud);
         return wheel;
       }).ToArray();
     });
+
+    /// <summary>A wheel's mud (`wheelParticles`): a particle system emitting while the wheel touches the terrain.</summary>
+    static void wheelParticles(Rigidbody2D wheel, JsonElement data) {
+      var mud = child(wheel, "Mud", typeof(ParticleSystem));
+      var emitter = mud.gameObject.AddComponent(typeof(Car).Assembly.GetType("Assets.Code.WheelParticles"));
+      apply(data, emitter);
+      link(emitter, "wheelJoint", wheel.GetComponent<HingeJoint2D>());
+      link(emitter, "mudParticles", mud);
+      link(emitter, "layerMask", (LayerMask) (1 << (int) SRLayers.Terrain));
+    }
 
     static void buildMain(JsonElement data) {
       var main = new GameObject("Main").AddComponent<Main>();
@@ -132,6 +152,9 @@ namespace Example {
         world.cars = w.GetProperty("carNames").EnumerateArray().Select(n => cars[n.GetString()]).ToArray();
         world.levelSelectScreenPrefab = prefab<LevelSelectScreen>("LevelSelect");
         world.carPhysics = carPhysics;
+        // A world with fires shares one extinguish sound among them.
+        if (w.TryGetProperty("fires", out _))
+          world.gameObject.AddComponent<FirefightersOnLoad>().extinguishedSound = (SoundInfo) child(world, "Extinguished", typeof(SoundInfo));
         return world;
       }).ToArray();
       gameData.gamePrefabs = new DataForGameType.GamePrefabs {

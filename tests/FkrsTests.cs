@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using Assets;
 using Assets.Code;
+using Assets.Code.Currency;
+using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Coins;
 using Assets.Code.Screens.Lottery;
@@ -28,7 +30,7 @@ public class FkrsTests {
     .Where(go => go.name == "carButton" && go.GetComponentsInChildren<Text>(false).Any(t => t.text == "1000")).ToArray();
 
   /// <summary>The game started again on the same prefs.</summary>
-  static void restart() {
+  internal static void restart() {
     Host.setup(GameFlavor.PRODUCTION, RuntimePlatform.LinuxEditor, PlayerPrefs.file);
     Host.start();
     Assert.True(Engine.runUntil(() => !Host.loading && Host.activeScreen != null, 60));
@@ -155,6 +157,82 @@ public class FkrsTests {
     Assert.Equal(today == worlds[0] ? 2 : 1, locked());
     Assert.IsType<WorldUnlockScreen>(click(StartTests.lockedWorld()));
     Assert.DoesNotContain("watchAd", Host.screen());
+  }
+
+  /// <summary>Level 1 of hills, loaded a second time (ads come up then), and won.</summary>
+  static void winAtTheSecondLevelLoad() {
+    click("start");
+    click("hills");
+    click("Jeep");
+    click("level 1");
+    click("Back");
+    click("level 1");
+    Host.hold("gas", 7);
+  }
+
+  static int flyingCoins() => Engine.onScreen().Count(go => go.name == "coinPrefab(Clone)");
+
+  /// <summary>The won coins' ad answered so; the coins fly into the wallet and are gone. How many times the won coins it credits.</summary>
+  static int coinsCredited(string adAnswer) {
+    Assert.True(Engine.runUntil(() => Host.screen().Contains("doubleCoins"), 10), Host.screen());
+    var won = int.Parse(Object.FindObjectOfType<WinningsBox>().coinAmountText.text);
+    var before = PlayerPrefs.GetInt("currency-total");
+    click("doubleCoins");
+    click(adAnswer);
+    Assert.True(Engine.runUntil(() => flyingCoins() > 0, 5));
+    Assert.True(Engine.runUntil(() => Host.screen().Contains("next"), 10), Host.screen());
+    Assert.Equal(0, flyingCoins());
+    return (PlayerPrefs.GetInt("currency-total") - before) / won;
+  }
+
+  [Fact]
+  public void F1_aWatchedRewardedAdDoublesTheWonCoinsAndAnUnwatchedOneDoesNot() {
+    StartTests.start();
+    // With every car of the world's type owned, the prize box holds coins.
+    foreach (var car in new[] {"pickup", "monster", "buggy"}) PlayerPrefs.SetInt("car-permanent|fkrs.car." + car, 1);
+    restart();
+    winAtTheSecondLevelLoad();
+    click("No");  // the interstitial
+    Assert.Equal(2, coinsCredited("Yes"));
+    click("restart");
+    Host.hold("gas", 7);
+    if (Host.screen().Contains("Interstitial shown?")) click("No");
+    Assert.Equal(1, coinsCredited("No"));
+    Assert.Empty(Engine.errors);
+  }
+
+  [Fact]
+  public void F4_M3_aRewardedAdUnlocksAWorldForAWhileAndAnUnlockRunOutDuringALevelSaysTimeOver() {
+    StartTests.start();
+    click("start");
+    click("hills");
+    click("Jeep");
+    click("level 1");
+    click("Back");
+    click("Back");
+    Assert.IsType<WorldSelectScreen>(click("Back"));
+    WorldModel world = null;
+    Object.FindObjectOfType<WorldSelectScreen>().worldClick.subscribe(w => world = w);
+    var name = StartTests.lockedWorld();
+    click(name);
+    click("Back");
+    // A timed unlock, as the ad gives, of one second runs out while its level is played.
+    world.unlockTimed(1);
+    Assert.IsType<CarSelectScreenForwarder>(click(name));
+    click("Jeep");
+    click("level 1");
+    Host.hold("gas", 7);
+    Assert.Contains("Time over", Host.screen());
+    Assert.IsType<WorldUnlockScreen>(Host.activeScreen);
+    click("Close");
+    click("No");  // the interstitial that the won level asked for
+
+    // Ads are up since that second level load: a watched ad opens the world for the configured 90 s.
+    click("watchAd");
+    Assert.IsType<CarSelectScreenForwarder>(click("Yes"));
+    Assert.InRange(world.tempUnlockTime - Time.time, 85, 90);
+    Assert.IsType<WorldSelectScreen>(click("Back"));
+    Assert.False(Engine.onScreen().Single(go => go.name == name).GetComponent<Text>().text.EndsWith("(locked)"));
   }
 
   [Fact]

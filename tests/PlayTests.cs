@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Assets;
 using Assets.Code;
+using Assets.Code.Firefighters;
 using Assets.Code.Screens;
 using Assets.Code.Utils;
 using Example;
@@ -63,10 +64,25 @@ public class PlayTests {
     PlayerPrefs.SetInt("finished-times", 2);
     toLevel1();
     Host.hold("gas", 7);
+    var size = prizeSize();
     Assert.True(Engine.runUntil(() => shows("home"), 10), Host.screen());
     Assert.IsType<CarSelectScreenForwarder>(StartTests.click("home"));
     // One of the world's type's locked cars: the sold ones (the Buggy too) as the world model keeps them.
     Assert.Equal(1, new[] {"pickup", "monster", "buggy"}.Count(car => PlayerPrefs.GetInt("car-permanent|fkrs.car." + car) == 1));
+    // The next car won shows at the same size.
+    PlayerPrefs.SetInt("finished-times", 9);
+    StartTests.click("Jeep");
+    StartTests.click("level 1");
+    Host.hold("gas", 7);
+    StartTests.click("No");  // the interstitial, as ads are up from this second level load
+    Assert.Equal(size, prizeSize());
+  }
+
+  /// <summary>The size of the won car in the prize box, once it shows.</summary>
+  static Vector3 prizeSize() {
+    GameObject car = null;
+    Assert.True(Engine.runUntil(() => (car = Engine.onScreen().FirstOrDefault(go => go.name == "carButton")) != null, 10), Host.screen());
+    return car.transform.localScale;
   }
 
   [Fact]
@@ -75,6 +91,10 @@ public class PlayTests {
     toLevel1();
     var ground = Object.FindObjectOfType<Ferr2DT_PathTerrain>().gameObject;
     Assert.Equal((int) SRLayers.Terrain, ground.layer);
+    // The world's fires get its shared extinguish sound as the level loads.
+    var sound = Object.FindObjectOfType<FirefightersOnLoad>().extinguishedSound;
+    Assert.True(sound);
+    Assert.Equal(new[] {sound}, Object.FindObjectsOfType<FirefighterFire>().Select(f => f.extinguishedSound));
 
     var ga = new AdsTests.RecordingGA();
     AnalyticsOnTrigger.analytics = ga;
@@ -100,6 +120,14 @@ public class PlayTests {
     barrel.transform.position = new Vector3(-6, .5f);
 
     Engine.runFor(2.5f);
+    // Mud flies from the wheels only while they touch the ground.
+    var car = Object.FindObjectsOfType<Car>().Single(c => c != rival);
+    bool muddy() => car.GetComponentsInChildren<ParticleSystem>(false).Any(p => p.name == "Mud" && p.emission.enabled);
+    Assert.True(muddy());
+    car.body.transform.position += new Vector3(0, 2);
+    Engine.runFor(.1f);
+    Assert.False(muddy());
+    Assert.True(Engine.runUntil(muddy, 2));
     Assert.False(crate);
     Assert.True(impacts.Max() > 20);
     Assert.True(barrel.GetComponent<Rigidbody2D>().velocity.x < -1);

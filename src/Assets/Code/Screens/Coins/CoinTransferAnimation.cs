@@ -15,7 +15,7 @@ namespace Assets.Code.Screens.Coins
             this.target = target;
             pool = new GameObjectPool<GameObject>("Coins"
                 , createView: () => Object.Instantiate(coinPrefab)
-                , activateView: binding => { binding.gameObject.transform.SetParent(parent, false); }
+                , activateView: binding => { binding.gameObject.transform.SetParent(parent, false); binding.SetActive(true); }
                 , disableView: binding => binding.gameObject.SetActive(false)
                 );
         }

@@ -322,7 +322,7 @@ namespace Assets.Code.Screens.Forwarded {
             car => {
               winningsBox.carButton.setModel(car.car);
               var winnintsCarTrans = winningsBox.carButton.transform;
-              winnintsCarTrans.localScale *= 1.9f;
+              winnintsCarTrans.localScale = Vector3.one * 1.9f;
               // The car button is reused across results, so the previous click handler is removed
               // before a new one is added.
               lastsub?.unsubscribe();
