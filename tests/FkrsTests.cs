@@ -159,17 +159,6 @@ public class FkrsTests {
     Assert.DoesNotContain("watchAd", Host.screen());
   }
 
-  /// <summary>Level 1 of hills, loaded a second time (ads come up then), and won.</summary>
-  static void winAtTheSecondLevelLoad() {
-    click("start");
-    click("hills");
-    click("Jeep");
-    click("level 1");
-    click("Back");
-    click("level 1");
-    Host.hold("gas", 7);
-  }
-
   static int flyingCoins() => Engine.onScreen().Count(go => go.name == "coinPrefab(Clone)");
 
   /// <summary>The won coins' ad answered so; the coins fly into the wallet and are gone. How many times the won coins it credits.</summary>
@@ -191,12 +180,19 @@ public class FkrsTests {
     // With every car of the world's type owned, the prize box holds coins.
     foreach (var car in new[] {"pickup", "monster", "buggy"}) PlayerPrefs.SetInt("car-permanent|fkrs.car." + car, 1);
     restart();
-    winAtTheSecondLevelLoad();
+    click("start");
+    click("hills");
+    click("Jeep");
+    click("level 1");
+    click("Back");
+    // Ads are up from the second level load.
+    click("level 1");
+    Host.hold("gas", 7);
     click("No");  // the interstitial
     Assert.Equal(2, coinsCredited("Yes"));
     click("restart");
     Host.hold("gas", 7);
-    if (Host.screen().Contains("Interstitial shown?")) click("No");
+    click("No");
     Assert.Equal(1, coinsCredited("No"));
     Assert.Empty(Engine.errors);
   }
