@@ -195,7 +195,10 @@ namespace Example {
         foreach (var a in screen.GetComponentsInChildren<AchievementInfoBinding>(true)) {
           a.iconPack = icons;
           mark(a.checkActive, "✓");
-          if (a is AchievementInfoEndLevelBinding e) mark(e.checkGotPreviously, "✓ before");
+          if (a is AchievementInfoEndLevelBinding e) {
+            mark(e.checkGotPreviously, "✓ before");
+            e.checkGotPreviously.transform.SetSiblingIndex(int.MaxValue);
+          }
         }
       }
       var levelSelect = prefab<LevelSelectScreenAdvanced>("LevelSelect", s => {
@@ -209,11 +212,11 @@ namespace Example {
       foreach (var world in data.worlds) world.levelSelectScreenPrefab = levelSelect;
       link(screens.levelFinished, "advanced", prefab<LevelFinishedScreenAdvanced>("LevelFinishedAdvanced", s => {
         goals(s);
-        // A won level shows its time, best time and record; a lost one says so.
+        // A won level shows its time, best time, record and next; a lost one says so, with its own restart and home.
         object field(Type t, string name) => t.GetField(name, FIELDS).GetValue(s);
-        foreach (var f in new[] {"timeText", "bestTime", "levelLabel", "newRecord", "levelFailed"})
+        foreach (var f in new[] {"timeText", "bestTime", "levelLabel", "newRecord", "levelFailed", "restart", "next", "home", "restart2", "home2"})
           ((Component) field(typeof(LevelFinishedScreenAdvanced), f)).transform.SetParent(
-            ((GameObject) field(typeof(LevelFinishedScreenBase), f == "levelFailed" ? "lostGO" : "wonGO")).transform, false);
+            ((GameObject) field(typeof(LevelFinishedScreenBase), f == "levelFailed" || f.EndsWith("2") ? "lostGO" : "wonGO")).transform, false);
         mark(((Component) field(typeof(LevelFinishedScreenAdvanced), "newRecord")).gameObject, "New record!");
         foreach (var star in s.GetComponentsInChildren<StarWithParticlesBinding>(true)) star.animation.transform.localScale = Vector3.zero;
       }));

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Assets;
 using Assets.Code;
@@ -49,15 +49,17 @@ public class AdvancedTests {
     return click("playButton");
   }
 
-  /// <summary>The level ends as the play screen reports it.</summary>
-  static void finish(bool won, float time, int stars = 0, bool perfectRun = false) {
-    var finished = typeof(PlayScreen).GetField("_finished", BindingFlags.Instance | BindingFlags.NonPublic);
-    ((Subject<LevelCompletedData>) finished.GetValue(Object.FindObjectOfType<PlayScreen>())).push(new LevelCompletedData(
-      won, 0, stars, 0, time, 60, F.some(new LevelCompletedAdvancedData(0, 0, perfectRun)), 0
-    ));
-    Engine.runFor(won ? 4.5f : .5f);
+  /// <summary>Holds the pedals in turn (gas or brake, seconds) until the level finished screen shows its buttons.</summary>
+  static string drive(params (string pedal, float seconds)[] presses) {
+    foreach (var (pedal, seconds) in presses) Host.hold(pedal, seconds);
+    Assert.True(Engine.runUntil(() => screen.Contains("home"), 10), screen);
+    Engine.runFor(.3f);
     if (screen.Contains("Interstitial shown?")) click("No");
+    return screen;
   }
+
+  static Vector3[] starScales =>
+    Object.FindObjectOfType<LevelFinishedScreenAdvanced>().GetComponentsInChildren<StarWithParticlesBinding>(true).Select(s => s.animation.transform.localScale).ToArray();
 
   [Fact]
   public void S1_advancedStartsToTheStartScreenAndLeadsToItsLevelSelect() {
@@ -70,21 +72,29 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V1_aLevelCostsOneFuelAndAnEmptyTankOpensTheRefillPanel() {
+  public void V1_V2_aLevelCostsOneFuelALostRunSavesNoStarAndAnEmptyTankOpensTheRefillPanel() {
     start(fuel: 2);
     toLevelSelect();
     Assert.IsType<PlayScreen>(play("level 1"));
     Assert.True(SceneManager.GetSceneByName("hills-1").isLoaded);
     Assert.Equal(1, fuel);
-    finish(won: false, time: 20);
-    Assert.IsType<PlayScreen>(click("restart"));
+    // Reversing off the ground's end: the level is lost, with no goal, star or best time.
+    Assert.Contains("levelFailed: Level 1 Failed\n  buttons: restart2, home2", drive(("brake", 4)));
+    Assert.DoesNotContain("✓", screen);
+    Assert.DoesNotContain("BEST", screen);
+    Engine.runFor(1);
+    Assert.All(starScales, s => Assert.Equal(Vector3.zero, s));
+    Assert.Equal(0, PlayerPrefs.GetInt("achievments|hills-1"));
+    Assert.IsType<PlayScreen>(click("restart2"));
     Assert.Equal(0, fuel);
-    finish(won: false, time: 20);
-    Assert.IsType<LevelSelectScreenForwarder>(click("restart"));
+    drive(("brake", 4));
+    Assert.IsType<LevelSelectScreenForwarder>(click("restart2"));
     Assert.Contains("buyRefill, watchVideo, closeButton", screen);
     Assert.DoesNotContain("freeRefill", screen);
-    Assert.Equal(0, fuel);
+    click("closeButton");
+    Assert.Contains("level 1 (1), level 2, level 3", screen);
 
+    click("refillButton");
     click("buyRefill");
     Assert.Contains("Purchase failed", screen);
     click("Close");
@@ -141,28 +151,35 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V2_theInfoPanelAndTheFinishedScreenShowGoalsStarsBestTimeAndRecord() {
+  public void V2_playedLevelsShowGoalsStarsBestTimeAndRecordAndCountFlips() {
     start(fuel: 5);
     toLevelSelect();
     click("level 1");
-    Assert.Contains("levelName: Level 1\n  text: Level Completed\n  text: Finish in 60 s\n  text: Collect the star\n  text: Perfect Run", screen);
+    Assert.Contains("levelName: Level 1\n  text: Level Completed\n  text: Finish in 60 s\n  text: Finish in 10 s\n  text: Perfect Run", screen);
     Assert.DoesNotContain("✓", screen);
     Assert.IsType<PlayScreen>(click("playButton"));
 
-    finish(won: true, time: 30.04f, stars: 1, perfectRun: true);
-    var finished = Assert.IsType<LevelFinishedScreenForwarder>(Host.activeScreen);
-    Assert.Contains("text: Finish in 60 s\n  checkActive: ✓\n  text: Collect the star\n  checkActive: ✓\n  text: Perfect Run\n"
-      + "  checkActive: ✓\n  timeText: 0:30.0\n  bestTime: BEST 0:30.0\n  levelLabel: Level 1\n  newRecord: New record!", screen);
-    Assert.All(finished.GetComponentsInChildren<StarWithParticlesBinding>(false), s => Assert.Equal(Vector3.one, s.animation.transform.localScale));
+    // One press of the gas to the finish line: every goal and star, and a record.
+    var time = Regex.Match(drive(("gas", 5)), @"timeText: (0:0\d\.\d)").Groups[1].Value;
+    Assert.Contains("text: Finish in 60 s\n  checkActive: ✓\n  text: Finish in 10 s\n  checkActive: ✓\n  text: Perfect Run\n"
+      + $"  checkActive: ✓\n  timeText: {time}\n  bestTime: BEST {time}\n  levelLabel: Level 1\n  newRecord: New record!", screen);
+    Assert.All(starScales, s => Assert.Equal(Vector3.one, s));
     click("home");
     Assert.Contains("level 1 (★ ★ ★ ★ 1), level 2 (2)", screen);
 
+    // Slower (gas, brake, gas again): no record, and the perfect run stays from before.
     Assert.IsType<PlayScreen>(play("level 1"));
-    finish(won: true, time: 45);
-    Assert.Contains("bestTime: BEST 0:30.0", screen);
+    drive(("gas", 1), ("brake", 1), ("gas", 6));
+    Assert.Contains($"bestTime: BEST {time}", screen);
     Assert.DoesNotContain("New record!", screen);
-    Assert.Matches(new Regex("Finish in 60 s\n  checkActive: ✓\n.*Collect the star\n  checkGotPreviously: ✓ before", RegexOptions.Singleline), screen);
+    Assert.Contains("text: Finish in 10 s\n  checkActive: ✓\n  text: Perfect Run\n  checkGotPreviously: ✓ before", screen);
     click("next");
     Assert.Contains("levelName: Level 2\n  text: Level Completed\n  text: Do 1 backflips\n  text: Finish in 50 s", screen);
+
+    // Level 2 ends past a ramp: the gas held in the air turns the car over once before the finish line.
+    Assert.IsType<PlayScreen>(click("playButton"));
+    Assert.Contains("text: Do 1 backflips\n  checkActive: ✓", drive(("gas", 7)));
+    click("next");
+    Assert.Contains("levelName: Level 3\n  text: Level Completed\n  text: Do 2 frontflips", screen);
   }
 }

@@ -176,8 +176,8 @@ namespace Assets.Code.Models {
             a2Old = achievementVec[2],
             a3Old = achievementVec[4];
           bool
-            a1New = data.checkAchievement(levelAchievements.achievement1),
-            a2New = data.checkAchievement(levelAchievements.achievement2),
+            a1New = data.won && data.checkAchievement(levelAchievements.achievement1),
+            a2New = data.won && data.checkAchievement(levelAchievements.achievement2),
             a3New = data.advanced.get.perfectRun;
           // Stars are sticky: once earned, a worse run never clears them.
           achievementVec[1] = a1Old || a1New;
@@ -185,7 +185,7 @@ namespace Assets.Code.Models {
           achievementVec[4] = a3Old || a3New;
           achievementVal.write(achievementVec.Data);
           advRes = new AdvancedLevelResult(
-            AdvancedLevelResult.StarState.GOT_NOW,
+            AdvancedLevelResult.calcStarState(levelNumber.value <= levelsCompleted.value, data.won),
             AdvancedLevelResult.calcStarState(a1Old, a1New),
             AdvancedLevelResult.calcStarState(a2Old, a2New),
             AdvancedLevelResult.calcStarState(a3Old, a3New),
