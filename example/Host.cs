@@ -189,6 +189,7 @@ namespace Example {
         fill(s.gameObject);
         foreach (var t in s.GetComponentsInChildren<Transform>(true).Where(t => t.name == "wonGO" || t.name == "lostGO"))
           t.gameObject.AddComponent<Text>().text = t.name == "wonGO" ? "Level complete!" : "Level failed";
+        resultPanels(s, new string[0], new string[0]);
       }));
       main.screens = screens;
       child(screens.settings, "sound", typeof(SoundToggle));
@@ -244,14 +245,23 @@ namespace Example {
       foreach (var world in data.worlds) world.levelSelectScreenPrefab = levelSelect;
       link(screens.levelFinished, "advanced", prefab<LevelFinishedScreenAdvanced>("LevelFinishedAdvanced", s => {
         goals(s);
-        // A won level shows its time, best time, record and next; a lost one says so, with its own restart and home.
-        object field(Type t, string name) => t.GetField(name, FIELDS).GetValue(s);
-        foreach (var f in new[] {"timeText", "bestTime", "levelLabel", "newRecord", "levelFailed", "restart", "next", "home", "restart2", "home2"})
-          ((Component) field(typeof(LevelFinishedScreenAdvanced), f)).transform.SetParent(
-            ((GameObject) field(typeof(LevelFinishedScreenBase), f == "levelFailed" || f.EndsWith("2") ? "lostGO" : "wonGO")).transform, false);
-        mark(((Component) field(typeof(LevelFinishedScreenAdvanced), "newRecord")).gameObject, "New record!");
+        // A won level shows its time, best time and record too; a lost one says so.
+        resultPanels(s, new[] {"timeText", "bestTime", "levelLabel", "newRecord"}, new[] {"levelFailed"});
+        mark(((Component) typeof(LevelFinishedScreenAdvanced).GetField("newRecord", FIELDS).GetValue(s)).gameObject, "New record!");
         foreach (var star in s.GetComponentsInChildren<StarWithParticlesBinding>(true)) star.animation.transform.localScale = Vector3.zero;
       }));
+    }
+
+    /// <summary>
+    /// A level's result in its won and lost panels: restart, next and home (and `won`) show after a win,
+    /// restart2 and home2 (and `lost`) after a loss.
+    /// </summary>
+    static void resultPanels(LevelFinishedScreenBase s, string[] won, string[] lost) {
+      object field(Type t, string name) => t.GetField(name, FIELDS).GetValue(s);
+      lost = lost.Concat(new[] {"restart2", "home2"}).ToArray();
+      foreach (var f in won.Concat(new[] {"restart", "next", "home"}).Concat(lost))
+        ((Component) field(s.GetType(), f)).transform.SetParent(
+          ((GameObject) field(typeof(LevelFinishedScreenBase), lost.Contains(f) ? "lostGO" : "wonGO")).transform, false);
     }
 
     static void mark(GameObject go, string text) => ((Text) child(go.transform, go.name, typeof(Text))).text = text;

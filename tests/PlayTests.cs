@@ -32,13 +32,13 @@ public class PlayTests {
     StartTests.start();
     toLevel1();
     Host.hold("brake", 4);
-    Assert.True(shows("Level failed") && shows("restart"), Host.screen());
+    Assert.True(shows("Level failed") && shows("restart2") && !shows("next"), Host.screen());
     // The first level load starts the tlpgame config (its no-ads offer shows), ads wait for the second.
     Assert.True(shows("noAds") && !shows("Interstitial shown?"));
     Assert.Equal(0, PlayerPrefs.GetInt("completed|hills"));
     Assert.False(PlayerPrefs.HasKey("best-time|hills-1"));
 
-    Assert.IsType<PlayScreen>(StartTests.click("restart"));
+    Assert.IsType<PlayScreen>(StartTests.click("restart2"));
     Host.hold("gas", 7);
     Assert.True(shows("Level complete!") && shows("Interstitial shown?"), Host.screen());
     StartTests.click("No");
