@@ -30,6 +30,13 @@ public class PonyTests {
     Assert.IsType<WorldSelectScreen>(click("play"));
     Assert.IsType<LevelSelectScreenForwarder>(click("meadow"));
     Assert.Empty(Engine.errors);
+    // A bought world leads on as a world click does.
+    click("Back");
+    click("clouds");
+    OpenIAB.nextPurchaseSucceeds();
+    click("buyOneItem");
+    MenuTests.answerGate(true);
+    Assert.True(Engine.runUntil(() => Host.activeScreen is LevelSelectScreenForwarder, 2), Host.screen());
   }
 
   [Fact]

@@ -135,9 +135,10 @@ namespace Assets.Code.Init {
         ).onComplete(success => {
           if (success) {
             selectedWorld.value = world;
-            // Going back first and then forward leaves world select directly below car select.
+            // Going back first and then forward leaves world select directly below the screen a
+            // world leads to.
             sc.backTo(screens.worldSelect);
-            sc.changeScreen(screens.carSelect);
+            sc.changeScreen(asb.onWorldSelectClickChangeScreen);
           }
         });
       });

@@ -352,7 +352,7 @@ namespace Assets.Code.Init {
     protected virtual Screen onStartClickChangeScreen =>
       singleLevelPack ? screens.carSelect : screens.worldSelect;
 
-    protected virtual Screen onWorldSelectClickChangeScreen => screens.carSelect;
+    public virtual Screen onWorldSelectClickChangeScreen => screens.carSelect;
 
     /// <summary>
     /// Assumes a car has been selected. selectedCar is null until the first car click.

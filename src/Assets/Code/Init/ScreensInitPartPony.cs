@@ -96,7 +96,7 @@ namespace Assets.Code.Init {
     /// Start opens the customization screen instead of the default target.
     /// </summary>
     protected override Screen onStartClickChangeScreen => ponyScreen;
-    protected override Screen onWorldSelectClickChangeScreen => screens.levelSelect;
+    public override Screen onWorldSelectClickChangeScreen => screens.levelSelect;
     /// <summary>
     /// This variant supplies no car sprites.
     /// </summary>
