@@ -180,10 +180,7 @@ public class FkrsTests {
     // With every car of the world's type owned, the prize box holds coins.
     foreach (var car in new[] {"pickup", "monster", "buggy"}) PlayerPrefs.SetInt("car-permanent|fkrs.car." + car, 1);
     restart();
-    click("start");
-    click("hills");
-    click("Jeep");
-    click("level 1");
+    PlayTests.toLevel1();
     click("Back");
     // Ads are up from the second level load.
     click("level 1");
@@ -200,10 +197,7 @@ public class FkrsTests {
   [Fact]
   public void F4_M3_aRewardedAdUnlocksAWorldForAWhileAndAnUnlockRunOutDuringALevelSaysTimeOver() {
     StartTests.start();
-    click("start");
-    click("hills");
-    click("Jeep");
-    click("level 1");
+    PlayTests.toLevel1();
     click("Back");
     click("Back");
     Assert.IsType<WorldSelectScreen>(click("Back"));

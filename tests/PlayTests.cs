@@ -15,7 +15,7 @@ using Xunit;
 /// <summary>Levels of the FKRs edition played from the level select click to the level finished screen.</summary>
 [Collection("Engine")]
 public class PlayTests {
-  static void toLevel1() {
+  internal static void toLevel1() {
     StartTests.click("start");
     StartTests.click("hills");
     StartTests.click("Jeep");
