@@ -21,6 +21,7 @@ using com.beltelor.LORVARELLib.Threads;
 using com.beltelor.LORVARELLib.Utilities;
 using OnePF;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -163,6 +164,8 @@ public class AdsTests : IDisposable {
     Fn<string, GameObject> onScreen = text => Engine.onScreen().FirstOrDefault(go => go.GetComponent<Text>()?.text == text);
 
     Assert.True(start(config()).networkInitialized(AdNetwork.AgeQuestion));
+    Engine.addScene("Level", () => { });
+    SceneManager.LoadScene("Level");
     Engine.step();
     Assert.NotNull(onScreen("How old are you?"));
     Engine.click(onScreen("Not now"));

@@ -68,6 +68,9 @@ public class AdvancedTests {
     Assert.False(SceneManager.GetSceneByName("Loader").isLoaded);
     toLevelSelect();
     Assert.Contains("level 1 (1), level 2, level 3, refillButton", screen);
+    click("Back");
+    click("Pickup");
+    Assert.DoesNotContain("buyWithCoins", screen); // coins are FKRs' only
     Assert.Empty(Engine.errors);
   }
 

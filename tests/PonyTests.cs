@@ -123,6 +123,9 @@ public class PonyTests {
     Engine.runFor(1);
     click("Back");
     click("Back");
+    click("clouds");
+    Assert.DoesNotContain("watchAd", Host.screen()); // nothing rewards a watched ad here
+    click("Back");
     Assert.IsType<PonyCustomizeScreen>(click("Back"));
     click("akis_3");
     click("Yes");

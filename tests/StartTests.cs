@@ -86,8 +86,11 @@ public class StartTests {
     click("Back");
     click("rate");
     Assert.Contains("Do you like the game?", Host.screen());
-    click("Later");
+    // Before the tlpgame config (at the first level load) there is no link to rate at: the game asks again.
+    click("Rate");
     Assert.DoesNotContain("Do you like the game?", Host.screen());
+    Assert.Empty(Engine.openedUrls);
+    Assert.Equal(0, PlayerPrefs.GetInt("rate-us-rated"));
   }
 
   [Fact]
@@ -116,12 +119,14 @@ public class StartTests {
     var main = Object.FindObjectOfType<Main>();
     var dialogs = new DialogFactory(main.canvasForeground, main.gameData.gamePrefabs.dialogPrefab);
     dialogs.createShortInfo("First");
-    dialogs.createQuestion("Second?");
+    dialogs.createQuestion("Second?").onComplete(_ => dialogs.createShortInfo("Third"));
     Engine.runFor(.5f);
-    Assert.Contains("text: Second?", Host.screen());
+    // A button that opens the next dialog: back closes that one, then the first.
+    click("Yes");
+    Assert.Contains("text: Third", Host.screen());
     Assert.True(ModalDialog.handleBack());
     Engine.runFor(.5f);
-    Assert.DoesNotContain("Second?", Host.screen());
+    Assert.DoesNotContain("Third", Host.screen());
     Assert.Contains("text: First", Host.screen());
     click("Close");
     Assert.False(ModalDialog.handleBack());

@@ -42,8 +42,10 @@ namespace Assets.Code {
           new ModalDialog.ButtonData("Later", ModalDialog.ButtonColor.ORANGE, new ModalDialog.BA_Code(() => shown = null)),
           new ModalDialog.ButtonData("Rate", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(() => {
             shown = null;
-            rated.write(true);
-            lorvarelConfig.value.each(cfg => Application.OpenURL(cfg.links.rate));
+            lorvarelConfig.value.each(cfg => {
+              rated.write(true);
+              Application.OpenURL(cfg.links.rate);
+            });
           }))
         ),
         pool

@@ -113,6 +113,7 @@ namespace Assets.Code.Init {
       });
 
       var carUnlockScreen = screens.carUnlock;
+      carUnlockScreen.buyWithCoins.gameObject.SetActive(true);
       carUnlockScreen.buyWithCoins.onClick.subscribe(_ => {
         // Ignores repeat clicks while the box screen is already active, so it is not pushed twice.
         if (sc.active.value == screenInitPartFkr.buyBoxScreen) return;

@@ -58,16 +58,15 @@ namespace Assets.Code.Screens.Dialog {
     }
 
     /// <summary>
-    /// Each dialog reacts to its first button only: it unsubscribes, runs the code action, pops
-    /// itself and closes.
+    /// Each dialog reacts to its first button only: it unsubscribes, pops itself, runs the code
+    /// action and closes.
     /// </summary>
     protected static void setup(ModalDialog md, IObservable<ButtonAction> onButton) {
       md.onButton = onButton;
       md.onButton.subscribe((a, sub) => {
         sub.unsubscribe();
-        (a as BA_Code)?.onClick();
-        // This pops the top of the stack, which is this dialog only if it is the newest one open.
         stack.Pop();
+        (a as BA_Code)?.onClick();
         md.close();
       });
 

@@ -6,5 +6,10 @@ namespace Assets.Code.Screens.Unlock {
   public class CarUnlockScreen : ItemUnlockScreen {
     public UIClickForwarder buyWithCoins;
     public Image ChestImage;
+
+    protected override void init() {
+      base.init();
+      buyWithCoins.gameObject.SetActive(false);
+    }
   }
 }

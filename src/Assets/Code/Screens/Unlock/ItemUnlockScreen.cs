@@ -35,16 +35,26 @@ namespace Assets.Code.Screens.Unlock {
   public abstract class ItemUnlockScreenWithAds : ItemUnlockScreen {
     public UIClickForwarder watchAd;
     readonly Subject<Unit> _watchedIncentivized = new Subject<Unit>();
-    /// <summary>The rewarded ad was watched to its end.</summary>
-    public IObservable<Unit> watchedIncentivized => _watchedIncentivized;
+    LORVARELAds ads;
+    bool rewarded;
+
+    /// <summary>The rewarded ad was watched to its end. The ad is offered only where this is heard, as nothing else rewards it.</summary>
+    public IObservable<Unit> watchedIncentivized { get {
+      rewarded = true;
+      showWatchAd();
+      return _watchedIncentivized;
+    } }
 
     protected override void init() {
       base.init();
       watchAd.gameObject.SetActive(false);
     }
 
+    void showWatchAd() => watchAd.gameObject.SetActive(rewarded && ads != null && ads.incentivizedAdAvailable.value);
+
     public void init(LORVARELAds ads) {
-      ads.incentivizedAdAvailable.subscribe(available => watchAd.gameObject.SetActive(available));
+      this.ads = ads;
+      ads.incentivizedAdAvailable.subscribe(_ => showWatchAd());
       watchAd.onClick.subscribe(_ => {
         foreach (var watched in ads.showIncentivized())
           watched.onComplete(completed => { if (completed) _watchedIncentivized.push(F.unit); });

@@ -28,6 +28,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
     static void ask(AgeQuestionBinding prefab, AgeQuestionCfg cfg, IGAClient analytics) {
       var window = Object.Instantiate(prefab);
+      Object.DontDestroyOnLoad(window.gameObject);
       window.question.text = cfg.questionText;
       window.disclaimer.text = cfg.disclaimerText;
       window.option.gameObject.SetActive(false);
