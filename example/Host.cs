@@ -383,6 +383,13 @@ namespace Example {
       return target != null && Engine.hold(target, seconds);
     }
 
+    /// <summary>Sets the text of the input field of that name on screen, as typing into it would.</summary>
+    public static bool type(string name, string text) {
+      var field = Engine.onScreen().Where(go => label(go) == name).Select(go => go.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+      if (field != null) field.text = text;
+      return field != null;
+    }
+
     static GameObject find(List<GameObject> buttons, string name) =>
       buttons.FirstOrDefault(b => label(b) == name) ?? buttons.FirstOrDefault(b => texts(b).Contains(name));
 

@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Example {
   /// <summary>
   /// Starts the game as Unity would: `[fkrs|advanced|pony] [--platform editor|android|ios]`. Prints the
-  /// loader's stages, then the screen; reads `click NAME`, `hold NAME SECONDS` (the pointer held down on it), `tap X Y` (a tap at that screen pixel, origin bottom left), `wait SECONDS` and `quit` from stdin and
+  /// loader's stages, then the screen; reads `click NAME`, `type NAME TEXT` (the text of the input field of that name), `hold NAME SECONDS` (the pointer held down on it), `tap X Y` (a tap at that screen pixel, origin bottom left), `wait SECONDS` and `quit` from stdin and
   /// prints the screen after each. Logs go to stderr.
   /// </summary>
   public static class Program {
@@ -62,11 +62,14 @@ namespace Example {
           && float.TryParse(parts[1].Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var held)) {
           if (!Host.hold(parts[1].Substring(0, space), held)) Console.WriteLine($"Nothing named '{parts[1].Substring(0, space)}' to hold on screen.");
         }
+        else if (parts[0] == "type" && parts.Length == 2 && parts[1].IndexOf(' ') is var gap && gap > 0) {
+          if (!Host.type(parts[1].Substring(0, gap), parts[1].Substring(gap + 1))) Console.WriteLine($"No input field named '{parts[1].Substring(0, gap)}' on screen.");
+        }
         else if (parts[0] == "wait" && parts.Length == 2
           && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds))
           Engine.runFor(seconds);
         else if (parts[0].Length > 0) {
-          Console.WriteLine("Commands: click NAME, hold NAME SECONDS, tap X Y, wait SECONDS, quit");
+          Console.WriteLine("Commands: click NAME, type NAME TEXT, hold NAME SECONDS, tap X Y, wait SECONDS, quit");
           continue;
         }
         Console.WriteLine($"> {command.Trim()}");
