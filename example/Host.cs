@@ -194,7 +194,9 @@ namespace Example {
       main.screens = screens;
       child(screens.settings, "sound", typeof(SoundToggle));
       child(screens.settings, "music", typeof(MusicToggle));
+      // One accelerometer toggle per mode: tilt, or the play screen's touch buttons.
       ((AccelerometerToggle) child(screens.settings, "tilt", typeof(AccelerometerToggle))).enablesAccelerometer = true;
+      child(screens.settings, "touch", typeof(AccelerometerToggle));
       main.additionalButtonsPanel = (RectTransform) child(main, "Buttons", typeof(RectTransform));
       main.canvasForeground = (RectTransform) child(main, "Foreground", typeof(RectTransform));
       main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion", b => {
@@ -204,6 +206,11 @@ namespace Example {
       main.splashGo = prefab<Transform>("Splash").gameObject;
       main.smokeGo = prefab<Transform>("Smoke").gameObject;
       fill(main.gameObject);
+      // The settings toggles show their state.
+      foreach (var t in screens.settings.GetComponentsInChildren<ToggleBinding>(true)) {
+        t.whenEnabled.AddComponent<Text>().text = "on";
+        t.whenDisabled.AddComponent<Text>().text = "off";
+      }
       // The redeem line holds the code field and its button.
       var redeemLine = (GameObject) typeof(SettingsScreen).GetField("redeemCodeLine", FIELDS).GetValue(screens.settings);
       screens.settings.redeemField.transform.SetParent(redeemLine.transform, false);

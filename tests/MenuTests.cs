@@ -43,6 +43,8 @@ public class MenuTests {
       click("tilt");
       Assert.Equal(new[] {0, 0, 1}, new[] {"sounds-enabled", "music-enabled", "accelerometer-controls"}.Select(k => PlayerPrefs.GetInt(k)));
       Assert.False(music.isPlaying);
+      click("touch");
+      Assert.Contains("sound (off), music (off), tilt (off), touch (on)", Host.screen());
     } finally {
       Settings.soundsEnabled.value = Settings.musicEnabled.value = true;
       Settings.accelerometerControls.value = false;
