@@ -397,8 +397,16 @@ namespace Example {
       return field != null;
     }
 
+    /// <summary>The button of that name, else the one that itself shows that text (not through a button inside it).</summary>
     static GameObject find(List<GameObject> buttons, string name) =>
-      buttons.FirstOrDefault(b => label(b) == name) ?? buttons.FirstOrDefault(b => texts(b).Contains(name));
+      buttons.FirstOrDefault(b => label(b) == name) ?? buttons.FirstOrDefault(b =>
+        b.GetComponentsInChildren<Text>(false).Any(t => t.text == name && clickableAbove(t.gameObject) == b));
+
+    static GameObject clickableAbove(GameObject go) {
+      var t = go.transform;
+      while (t != null && !clickable(t.gameObject)) t = t.parent;
+      return t?.gameObject;
+    }
 
     static bool inClickable(GameObject go) {
       for (var t = go.transform; t != null && !(owner(t.gameObject)?.gameObject == t.gameObject); t = t.parent)
