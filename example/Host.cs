@@ -173,8 +173,12 @@ namespace Example {
       };
       if (gameData is DataForGameTypeFKR fkr) currencyModule(fkr.currencyModule);
       if (gameData is DataForGameTypePony pony) ponyParts(pony, data);
-      // The store lists what the build tools publish for this edition.
-      OnePF.OpenIAB.publish(GooglePlay.publishInfoJson(new List<string>(), "", "", 0, gameData.getIaps().Select(i => i.iap)));
+      // The store lists what the build tools publish for this edition, under the skus of the platform that runs.
+      OnePF.OpenIAB.publish(JsonSerializer.Serialize(new {iaps = gameData.getIaps().Select(i => {
+        var iap = i.iap.toJson();
+        iap["sku"] = i.iap.skuForPlatform(Application.platform);
+        return iap;
+      })}));
 
       var screens = (ScreensBinding) child(main, "Screens", typeof(ScreensBinding));
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))

@@ -47,7 +47,7 @@ namespace OnePF {
     // Restores nothing: the store holds no purchase, so no transactionRestored event follows.
     public static void restoreTransactions() { log("restoreTransactions: nothing to restore"); }
 
-    // The store's listing: the skus and prices of the publish info (Google Play's JSON) that the game's build tools write.
+    // The store's listing: the skus and prices of publish info in the shape of the Google Play JSON that the game's build tools write.
     static readonly Dictionary<string, string> listing = new Dictionary<string, string>();
     public static void publish(string publishInfoJson) {
       listing.Clear();
