@@ -462,6 +462,7 @@ namespace Example {
         if (b.Length > 0) sb.AppendLine($"  buttons: {b}");
       }
       foreach (var ad in AdSdk.AdSdkSession.showing) sb.AppendLine($"[Ad] {ad.network}: {ad.kind}");
+      foreach (var box in Engine.guiBoxes) sb.AppendLine($"[GUI] box {box.position} {box.color}");
       return sb.ToString();
     }
   }

@@ -203,9 +203,19 @@ public class StartTests {
     Assert.False(failing.future.isCompleted);
   }
 
+  class SlowStep : MonoBehaviour {
+    void FixedUpdate() { System.Threading.Thread.Sleep(5); Destroy(this); }
+  }
+
+  // E1: the editor's bar shows each frame's slowest physics step, 100 pixels a millisecond, red from 2 ms.
   [Fact]
-  public void E1_theEditorStartsThePerformanceBar() {
+  public void E1_theEditorsPerformanceBarShowsEachFramesSlowestPhysicsStep() {
     start();
-    Assert.NotNull(Object.FindObjectOfType<Assets.Code.Performance.PerformanceTest>());
+    (Rect position, Color color) bar() => Engine.guiBoxes.Single();
+    new GameObject("Slow step").AddComponent<SlowStep>();
+    Assert.True(Engine.runUntil(() => bar().position.height >= 500, 1));
+    var (p, color) = bar();
+    Assert.Equal((10f, 10f, 10f, Color.red), (p.x, p.y, p.width, color));
+    Assert.True(Engine.runUntil(() => bar().position.height < 500, 1));
   }
 }

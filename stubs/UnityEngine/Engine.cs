@@ -20,9 +20,10 @@ namespace UnityEngine {
     static SceneData target;
     static float lastFrame = -1;
 
-    // URLs passed to Application.OpenURL; messages of Debug.LogError and LogException.
+    // URLs passed to Application.OpenURL; messages of Debug.LogError and LogException; what GUI.Box drew in the last frame's OnGUI.
     public static readonly List<string> openedUrls = new List<string>();
     public static readonly List<string> errors = new List<string>();
+    public static readonly List<(Rect position, Color color)> guiBoxes = new List<(Rect, Color)>();
 
     internal static SceneData creationScene { get { return targetSet ? target : SceneManager.active; } }
 
@@ -80,6 +81,8 @@ namespace UnityEngine {
       sendAll("Update", true);
       Coroutines.resume(Coroutines.UPDATE);
       sendAll("LateUpdate", true);
+      guiBoxes.Clear();
+      sendAll("OnGUI", true);
       destroyPending();
     }
 

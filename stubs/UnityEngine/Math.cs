@@ -164,6 +164,7 @@ namespace UnityEngine {
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     public float xMin { get { return x; } }
     public float yMin { get { return y; } }
+    public override string ToString() { return $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})"; }
   }
 
   [Serializable]

@@ -82,9 +82,9 @@ namespace UnityEngine {
     public static GUIContent none { get; } = new GUIContent();
   }
 
-  // OnGUI is not called here; these only keep state.
+  // OnGUI is sent once a frame, after LateUpdate; what it draws is kept in Engine.guiBoxes until the next frame's.
   public static class GUI {
     public static Color color { get; set; } = Color.white;
-    public static void Box(Rect position, GUIContent content, GUIStyle style) { }
+    public static void Box(Rect position, GUIContent content, GUIStyle style) { Engine.guiBoxes.Add((position, color)); }
   }
 }
