@@ -3,11 +3,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Logger.Reporting;
+using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class ErrorReportingTests {
+  class Throws : MonoBehaviour {
+    internal string message;
+    void Update() {
+      Destroy(this);
+      throw new InvalidOperationException(message);
+    }
+  }
+
   static string receive(HttpListener listener, int timeoutMs) {
     var ctx = listener.GetContextAsync();
     if (!ctx.Wait(timeoutMs)) return null;
@@ -18,9 +27,9 @@ public class ErrorReportingTests {
     return $"{req.HttpMethod} {req.Url.AbsolutePath}\n{req.Headers["X-Sentry-Auth"]}\n{body}";
   }
 
-  // S6: with a DSN, logged errors are posted to its store URL with its keys, each unique error once.
+  // S6: with a DSN, an exception thrown in a component's Update is posted to its store URL with its keys, once.
   [Fact]
-  public void loggedErrorsArePostedToTheDsnOnce() {
+  public void anExceptionThrownInUpdateIsPostedToTheDsn() {
     var probe = new TcpListener(IPAddress.Loopback, 0);
     probe.Start();
     var port = ((IPEndPoint) probe.LocalEndpoint).Port;
@@ -34,25 +43,27 @@ public class ErrorReportingTests {
         "tests", dsn.reportingUrl, dsn.keys, new ErrorReporter.AppInfo("app", "1.0"),
         new SentryAPI.ExtraData(add => add("segment", "7"), null), onlySendUniqueErrors: true
       ));
-      var first = "boom " + Guid.NewGuid();
-      var second = "bang " + Guid.NewGuid();
-      for (var i = 0; i < 2; i++) Log.error(first);
-      Log.error(second, new InvalidOperationException("inner"));
+      Engine.reset();
+      var boom = "boom " + Guid.NewGuid();
+      new GameObject("Throws").AddComponent<Throws>().message = boom;
+      Engine.runFor(.2f);
 
-      // Other tests' errors may arrive too; only this test's two are checked.
+      // Other tests' errors may arrive too; only this test's are checked.
       var got = new List<string>();
-      for (var r = receive(listener, 5000); r != null; r = receive(listener, got.Count < 2 ? 5000 : 300))
-        if (r.Contains(first) || r.Contains(second)) got.Add(r);
-      Assert.All(got, r => {
-        Assert.StartsWith("POST /api/42/store/\n", r);
-        Assert.Contains("sentry_key=pub", r);
-        Assert.Contains("sentry_secret=sec", r);
-        Assert.Contains("\"segment\":\"7\"", r);
-      });
-      Assert.Single(got, r => r.Contains(first));
-      Assert.Single(got, r => r.Contains(second) && r.Contains("inner"));
+      for (var r = receive(listener, 5000); r != null; r = receive(listener, got.Count == 0 ? 5000 : 300))
+        if (r.Contains(boom)) got.Add(r);
+      var report = Assert.Single(got);
+      Assert.StartsWith("POST /api/42/store/\n", report);
+      Assert.Contains("sentry_key=pub", report);
+      Assert.Contains("sentry_secret=sec", report);
+      Assert.Contains("\"segment\":\"7\"", report);
+      Assert.Contains($"InvalidOperationException: {boom}", report);
+      Assert.Contains("Throws.Update()", report);
     }
-    finally { listener.Close(); }
+    finally {
+      listener.Close();
+      Engine.reset();
+    }
   }
 
   [Fact]

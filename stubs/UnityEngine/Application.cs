@@ -4,6 +4,8 @@ using System;
 namespace UnityEngine {
   public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
 
+  public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
   public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, Landscape = 3 }
 
   public static partial class Application {
@@ -12,6 +14,11 @@ namespace UnityEngine {
     public static bool isEditor { get; set; } = true;
     public static int targetFrameRate { get; set; } = -1;
     public static string persistentDataPath { get; set; } = Environment.CurrentDirectory;
+
+    public delegate void LogCallback(string condition, string stackTrace, LogType type);
+    // Raised by the Debug log calls, which the exceptions that the frame loop catches go through.
+    public static event LogCallback logMessageReceived;
+    internal static void logged(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
 
     public static void OpenURL(string url) {
       Engine.openedUrls.Add(url);
@@ -44,11 +51,18 @@ namespace UnityEngine {
   }
 
   public static class Debug {
-    public static void Log(object message) { write("", message); }
-    public static void LogWarning(object message) { write("Warning: ", message); }
-    public static void LogError(object message) { Engine.errors.Add(message?.ToString()); write("Error: ", message); }
-    public static void LogException(Exception exception) { LogError(exception); }
+    public static void Log(object message) { write(LogType.Log, "", message); }
+    public static void LogWarning(object message) { write(LogType.Warning, "Warning: ", message); }
+    public static void LogError(object message) { Engine.errors.Add(message?.ToString()); write(LogType.Error, "Error: ", message); }
+    public static void LogException(Exception exception) {
+      Engine.errors.Add(exception.ToString());
+      Console.Error.WriteLine("Error: " + exception);
+      Application.logged($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception);
+    }
 
-    static void write(string level, object message) { Console.Error.WriteLine(level + message); }
+    static void write(LogType type, string level, object message) {
+      Console.Error.WriteLine(level + message);
+      Application.logged(message?.ToString(), Environment.StackTrace, type);
+    }
   }
 }

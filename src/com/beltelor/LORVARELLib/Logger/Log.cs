@@ -1,5 +1,4 @@
 using System;
-using com.beltelor.LORVARELLib.Logger.Reporting;
 
 namespace com.beltelor.LORVARELLib.Logger {
   public interface ILog {
@@ -20,9 +19,6 @@ namespace com.beltelor.LORVARELLib.Logger {
     static readonly UnityLog unityLog = new UnityLog();
     public static ILog defaultLogger => unityLog;
 
-    /// <summary>Handlers of ErrorReporter.registerToUnity: every error logged goes to them.</summary>
-    internal static event ErrorReporter.OnError errorLogged;
-
     public static bool isVerbose => unityLog.isVerbose;
     public static bool isDebug => unityLog.isDebug;
     public static bool isInfo => unityLog.isInfo;
@@ -33,10 +29,8 @@ namespace com.beltelor.LORVARELLib.Logger {
     public static void info(object msg) { unityLog.info(msg?.ToString()); }
     public static void warn(string msg) { unityLog.warn(msg); }
     public static void error(string msg) { unityLog.error(msg); }
-    public static void error(Exception e) { unityLog.error(exToStr(e), $"{e.GetType().Name}: {e.Message}", e.StackTrace); }
-    public static void error(string msg, Exception e) {
-      unityLog.error(msg + "\n" + exToStr(e), $"{msg}: {e.GetType().Name}: {e.Message}", e.StackTrace);
-    }
+    public static void error(Exception e) { unityLog.error(exToStr(e)); }
+    public static void error(string msg, Exception e) { unityLog.error(msg + "\n" + exToStr(e)); }
 
     public static string exToStr(Exception e) { return e == null ? "null" : e.ToString(); }
 
@@ -50,14 +44,7 @@ namespace com.beltelor.LORVARELLib.Logger {
       public void debug(string msg) { if (isDebug) UnityEngine.Debug.Log("[DEBUG] " + msg); }
       public void info(string msg) { if (isInfo) UnityEngine.Debug.Log("[INFO] " + msg); }
       public void warn(string msg) { if (level >= Level.WARN) UnityEngine.Debug.LogWarning("[WARN] " + msg); }
-      public void error(string msg) { error(msg, msg, Environment.StackTrace); }
-
-      public void error(string shown, string message, string backtrace) {
-        if (level < Level.ERROR) return;
-        UnityEngine.Debug.LogError("[ERROR] " + shown);
-        try { errorLogged?.Invoke(message, backtrace ?? ""); }
-        catch (Exception e) { warn("Error reporter failed: " + e); }
-      }
+      public void error(string msg) { if (level >= Level.ERROR) UnityEngine.Debug.LogError("[ERROR] " + msg); }
     }
   }
 }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace com.beltelor.LORVARELLib.Logger.Reporting {
   public static class ErrorReporter {
     public struct AppInfo {
@@ -11,10 +13,13 @@ namespace com.beltelor.LORVARELLib.Logger.Reporting {
 
     public delegate void OnError(string message, string backtrace);
 
-    /// <summary>
-    /// The engine stand-in has no log-message callback, so the handler gets the errors that go
-    /// through Log's error path.
-    /// </summary>
-    public static void registerToUnity(OnError onError) { Log.errorLogged += onError; }
+    /// <summary>The handler gets every error and exception that the engine logs.</summary>
+    public static void registerToUnity(OnError onError) {
+      Application.logMessageReceived += (message, backtrace, type) => {
+        if (type != LogType.Error && type != LogType.Exception) return;
+        try { onError(message, backtrace); }
+        catch (System.Exception e) { Log.warn("Error reporter failed: " + e); }
+      };
+    }
   }
 }
