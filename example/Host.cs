@@ -173,8 +173,12 @@ namespace Example {
       };
       if (gameData is DataForGameTypeFKR fkr) currencyModule(fkr.currencyModule);
       if (gameData is DataForGameTypePony pony) ponyParts(pony, data);
-      // The store lists what the build tools publish for this edition.
-      OnePF.OpenIAB.publish(GooglePlay.publishInfoJson(new List<string>(), "", "", 0, gameData.getIaps().Select(i => i.iap)));
+      // The store lists what the build tools publish for this edition, under the skus of the platform that runs.
+      OnePF.OpenIAB.publish(JsonSerializer.Serialize(new {iaps = gameData.getIaps().Select(i => {
+        var iap = i.iap.toJson();
+        iap["sku"] = i.iap.skuForPlatform(Application.platform);
+        return iap;
+      })}));
 
       var screens = (ScreensBinding) child(main, "Screens", typeof(ScreensBinding));
       foreach (var f in typeof(ScreensBinding).GetFields().Where(f => typeof(Screen).IsAssignableFrom(f.FieldType)))
@@ -194,7 +198,9 @@ namespace Example {
       main.screens = screens;
       child(screens.settings, "sound", typeof(SoundToggle));
       child(screens.settings, "music", typeof(MusicToggle));
+      // One accelerometer toggle per mode: tilt, or the play screen's touch buttons.
       ((AccelerometerToggle) child(screens.settings, "tilt", typeof(AccelerometerToggle))).enablesAccelerometer = true;
+      child(screens.settings, "touch", typeof(AccelerometerToggle));
       main.additionalButtonsPanel = (RectTransform) child(main, "Buttons", typeof(RectTransform));
       main.canvasForeground = (RectTransform) child(main, "Foreground", typeof(RectTransform));
       main.ageQuestionBinding = prefab<AgeQuestionBinding>("AgeQuestion", b => {
@@ -204,6 +210,11 @@ namespace Example {
       main.splashGo = prefab<Transform>("Splash").gameObject;
       main.smokeGo = prefab<Transform>("Smoke").gameObject;
       fill(main.gameObject);
+      // The settings toggles show their state.
+      foreach (var t in screens.settings.GetComponentsInChildren<ToggleBinding>(true)) {
+        t.whenEnabled.AddComponent<Text>().text = "on";
+        t.whenDisabled.AddComponent<Text>().text = "off";
+      }
       // The redeem line holds the code field and its button.
       var redeemLine = (GameObject) typeof(SettingsScreen).GetField("redeemCodeLine", FIELDS).GetValue(screens.settings);
       screens.settings.redeemField.transform.SetParent(redeemLine.transform, false);
@@ -383,8 +394,23 @@ namespace Example {
       return target != null && Engine.hold(target, seconds);
     }
 
+    /// <summary>Sets the text of the input field of that name on screen, as typing into it would.</summary>
+    public static bool type(string name, string text) {
+      var field = Engine.onScreen().Where(go => label(go) == name).Select(go => go.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+      if (field != null) field.text = text;
+      return field != null;
+    }
+
+    /// <summary>The button of that name, else the one that itself shows that text (not through a button inside it).</summary>
     static GameObject find(List<GameObject> buttons, string name) =>
-      buttons.FirstOrDefault(b => label(b) == name) ?? buttons.FirstOrDefault(b => texts(b).Contains(name));
+      buttons.FirstOrDefault(b => label(b) == name) ?? buttons.FirstOrDefault(b =>
+        b.GetComponentsInChildren<Text>(false).Any(t => t.text == name && clickableAbove(t.gameObject) == b));
+
+    static GameObject clickableAbove(GameObject go) {
+      var t = go.transform;
+      while (t != null && !clickable(t.gameObject)) t = t.parent;
+      return t?.gameObject;
+    }
 
     static bool inClickable(GameObject go) {
       for (var t = go.transform; t != null && !(owner(t.gameObject)?.gameObject == t.gameObject); t = t.parent)
@@ -436,6 +462,7 @@ namespace Example {
         if (b.Length > 0) sb.AppendLine($"  buttons: {b}");
       }
       foreach (var ad in AdSdk.AdSdkSession.showing) sb.AppendLine($"[Ad] {ad.network}: {ad.kind}");
+      foreach (var box in Engine.guiBoxes) sb.AppendLine($"[GUI] box {box.position} {box.color}");
       return sb.ToString();
     }
   }
