@@ -24,12 +24,6 @@ namespace com.beltelor.LORVARELLib.Functional {
 
     public static List<A> emptyList<A>() { return new List<A>(); }
 
-    public static A[] arrayFill<A>(int size, Fn<int, A> creator) {
-      var arr = new A[size];
-      for (var idx = 0; idx < size; idx++) arr[idx] = creator(idx);
-      return arr;
-    }
-
     public static Try<A> doTry<A>(Fn<A> f) {
       try { return new Try<A>(f()); }
       catch (Exception e) { return new Try<A>(e); }
