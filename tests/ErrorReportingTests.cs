@@ -29,7 +29,8 @@ public class ErrorReportingTests {
     listener.Prefixes.Add($"http://127.0.0.1:{port}/");
     listener.Start();
     try {
-      var dsn = SentryAPI.DSN.fromDSN($"http://pub:sec@127.0.0.1:{port}/42").rightValue.get;
+      // The DSN as the settings would hold it (http://pub:sec@host/42).
+      var dsn = new SentryAPI.DSN(new Uri($"http://127.0.0.1:{port}/api/42/store/"), new SentryAPI.ApiKeys("pub", "sec"));
       ErrorReporter.registerToUnity(SentryAPI.createSendOnError(
         "tests", dsn.reportingUrl, dsn.keys, new ErrorReporter.AppInfo("app", "1.0"),
         new SentryAPI.ExtraData(add => add("segment", "7"), null), onlySendUniqueErrors: true
@@ -53,15 +54,5 @@ public class ErrorReportingTests {
       Assert.Single(got, r => r.Contains(second) && r.Contains("inner"));
     }
     finally { listener.Close(); }
-  }
-
-  [Fact]
-  public void dsnWithoutKeysOrProjectIsRejected() {
-    Assert.True(SentryAPI.DSN.fromDSN("http://127.0.0.1:9/42").leftValue.isDefined);
-    Assert.True(SentryAPI.DSN.fromDSN("http://pub:sec@127.0.0.1:9/").leftValue.isDefined);
-    Assert.Equal(
-      "http://127.0.0.1:9/sub/api/42/store/",
-      SentryAPI.DSN.fromDSN("http://pub:sec@127.0.0.1:9/sub/42").rightValue.get.reportingUrl.ToString()
-    );
   }
 }

@@ -25,19 +25,6 @@ namespace com.beltelor.LORVARELLib.Logger.Reporting {
         this.reportingUrl = reportingUrl;
         this.keys = keys;
       }
-
-      /// <summary>"scheme://public:secret@host[:port][/path]/project" gives "scheme://host[:port][/path]/api/project/store/".</summary>
-      public static Either<string, DSN> fromDSN(string dsn) {
-        Uri uri;
-        if (!Uri.TryCreate(dsn, UriKind.Absolute, out uri)) return Either<string, DSN>.Left($"DSN is not a URL: {dsn}");
-        var userInfo = uri.UserInfo.Split(':');
-        var path = uri.AbsolutePath.TrimEnd('/');
-        var slash = path.LastIndexOf('/');
-        if (userInfo.Length != 2 || userInfo[0] == "" || userInfo[1] == "" || slash == path.Length - 1)
-          return Either<string, DSN>.Left($"DSN needs keys and a project: {dsn}");
-        var url = $"{uri.Scheme}://{uri.Authority}{path.Substring(0, slash)}/api/{path.Substring(slash + 1)}/store/";
-        return Either<string, DSN>.Right(new DSN(new Uri(url), new ApiKeys(userInfo[0], userInfo[1])));
-      }
     }
 
     public class ExtraData {
