@@ -157,7 +157,7 @@ public class AdsTests : IDisposable {
       b.disclaimer = new GameObject("Disclaimer").AddComponent<Text>();
       b.option = new GameObject("Option").AddComponent<UIClickForwarder>();
       b.option.gameObject.AddComponent<Text>();
-      foreach (var c in new Component[] {b.question, b.disclaimer, b.option}) c.transform.SetParent(go.transform);
+      foreach (var c in new Component[] {b.question, b.disclaimer, b.option}) c.transform.SetParent(go.transform, true);
       return b;
     }));
     Fn<string, GameObject> onScreen = text => Engine.onScreen().FirstOrDefault(go => go.GetComponent<Text>()?.text == text);

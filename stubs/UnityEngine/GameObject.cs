@@ -14,7 +14,6 @@ namespace UnityEngine {
     public int layer { get; set; }
     public Transform transform { get; private set; }
     public GameObject gameObject { get { return this; } }
-    public Scene scene { get { return new Scene(sceneData); } }
     public bool activeSelf { get { return activeFlag; } }
     public bool activeInHierarchy {
       get { return activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -50,7 +49,6 @@ namespace UnityEngine {
     }
 
     public T GetComponent<T>() { return GetComponents<T>().FirstOrDefault(); }
-    public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
     public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
     public T[] GetComponentsInChildren<T>(bool includeInactive) {
       var result = new List<T>();

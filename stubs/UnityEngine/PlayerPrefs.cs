@@ -51,7 +51,6 @@ namespace UnityEngine {
     public static void SetFloat(string key, float value) { set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
     public static void SetString(string key, string value) { set(key, "s", value ?? ""); }
     public static bool HasKey(string key) { return prefs.ContainsKey(key); }
-    public static void DeleteKey(string key) { if (prefs.Remove(key)) Save(); }
     public static void DeleteAll() { prefs.Clear(); Save(); }
 
     public static void Save() {

@@ -14,10 +14,8 @@ namespace UnityEngine.SceneManagement {
     internal readonly SceneData data;
     internal Scene(SceneData data) { this.data = data; }
 
-    public string name { get { return data?.name; } }
     public int buildIndex { get { return data?.buildIndex ?? -1; } }
     public bool isLoaded { get { return data != null && data.loaded; } }
-    public bool IsValid() { return data != null; }
 
     public GameObject[] GetRootGameObjects() {
       var d = data;

@@ -12,8 +12,6 @@ namespace UnityEngine {
 
     public Transform parent { get { return parentT; } }
     public Transform root { get { return parentT == null ? this : parentT.root; } }
-    public int childCount { get { return children.Count; } }
-    public Transform GetChild(int index) { return children[index]; }
 
     public Vector3 lossyScale {
       get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); }
@@ -41,8 +39,6 @@ namespace UnityEngine {
       var v = Quaternion.Inverse(rotation) * (p - position);
       return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
     }
-
-    public void SetParent(Transform p) { SetParent(p, true); }
 
     public void SetParent(Transform p, bool worldPositionStays) {
       var pos = position;

@@ -10,7 +10,7 @@ namespace Assets.Code.Models {
   }
 
   /// <summary>Which worlds' cars a car belongs with.</summary>
-  public enum WorldCarType { Car, Truck, Monster }
+  public enum WorldCarType { Car }
 
   /// <summary>Stars a car needs before it is unlocked.</summary>
   public class CarUnlockCondition : MonoBehaviour {
