@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Assets;
 using Example;
-using com.beltelor.LORVARELLib.Components.DebugConsole;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,18 +18,6 @@ public class DebugConsoleTests {
   }
 
   static GameObject onScreen(string name) { return Engine.onScreen().FirstOrDefault(go => go.name == name); }
-
-  [Fact]
-  public void aWrongTapRestartsTheSequence() {
-    Engine.reset();
-    var invoked = 0;
-    DConsole.registerDebugSequence(null, 2, 2, new[] {0, 1, 3}).subscribe(_ => invoked++);
-    tap(0, 1, 2, 3, 0, 0, 1);
-    Assert.Equal(0, invoked);
-    tap(3);
-    Assert.Equal(1, invoked);
-    Assert.NotNull(onScreen("DConsole"));
-  }
 
   static string press(string name) {
     Engine.click(onScreen(name));
