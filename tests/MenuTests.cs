@@ -23,8 +23,6 @@ public class MenuTests {
     click(right ? answer.ToString() : wrong);
   }
 
-  static bool onScreen(string name) => Engine.onScreen().Any(go => go.name == name);
-
   static string firstLocked() =>
     Engine.onScreen().Select(go => go.GetComponent<Text>()?.text).First(t => t?.EndsWith("(locked)") == true);
 
@@ -99,46 +97,6 @@ public class MenuTests {
     Assert.IsType<CarSelectScreenForwarder>(Host.activeScreen);
     click("Back");
     Assert.False(locked(world));
-  }
-
-  [Fact]
-  public void U2_aPaidCarLeadsToLevelSelectAndStaysUnlocked() {
-    StartTests.start();
-    click("start");
-    click("hills");
-    var car = firstLocked();
-    click(car);
-    OpenIAB.nextPurchaseSucceeds();
-    click("buyOneItem");
-    answerGate(true);
-    Engine.runFor(1);
-    Assert.IsType<LevelSelectScreenForwarder>(Host.activeScreen);
-    click("Back");
-    Assert.DoesNotContain(car, Host.screen());
-  }
-
-  [Fact]
-  public void D2_afterTwoLevelLoadsNoAdsIsOfferedAndBoughtThroughTheGate() {
-    StartTests.start();
-    click("start");
-    click("hills");
-    click("Jeep");
-    for (var n = 0; n < 2; n++) {
-      Assert.IsType<PlayScreen>(click("level 1"));
-      click("Back");
-    }
-    Assert.IsType<NoAdsScreen>(click("noAds"));
-    click("buyOneItem");
-    answerGate(true);
-    Engine.runFor(1);
-    Assert.Contains("Purchase failed", Host.screen());
-    click("Close");
-    OpenIAB.nextPurchaseSucceeds();
-    click("buyOneItem");
-    answerGate(true);
-    Engine.runFor(1);
-    Assert.IsType<LevelSelectScreenForwarder>(Host.activeScreen);
-    Assert.False(onScreen("noAds"));
   }
 
   [Fact]

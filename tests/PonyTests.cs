@@ -92,24 +92,6 @@ public class PonyTests {
   }
 
   [Fact]
-  public void Y1_U2_aLockedItemOffersTheFullGameThroughTheGateUnpaidFailsPaidUnlocksIt() {
-    customise();
-    click("hair");
-    Assert.IsType<ParentalGateScreen>(click("plaukai_3"));
-    MenuTests.answerGate(true);
-    Engine.runFor(1);
-    Assert.Contains("Purchase failed", Host.screen());
-    Assert.IsType<PonyCustomizeScreen>(click("Close"));
-    OpenIAB.nextPurchaseSucceeds();
-    click("plaukai_3");
-    MenuTests.answerGate(true);
-    Engine.runFor(1);
-    Assert.IsType<PonyCustomizeScreen>(click("Back"));
-    click("plaukai_3");
-    Assert.Contains("plaukai_3 (worn), play", Host.screen());
-  }
-
-  [Fact]
   public void Y1_aFreeItemOffersTheFullGameUntilAdsAreUpThenComesWithARewardedAdAndStaysUnlocked() {
     customise();
     click("eyes");

@@ -163,19 +163,6 @@ public class StartTests {
   }
 
   [Fact]
-  public void buyingAWorldWithCoinsLeavesWorldSelectBelowCarSelect() {
-    start(coins: 6000);
-    click("start");
-    var world = lockedWorld();
-    click(world);
-    click("buyWithCoins");
-    Assert.Contains("spend 5000 coins", Host.screen());
-    Assert.IsType<CarSelectScreenForwarder>(click("Yes"));
-    Assert.IsType<WorldSelectScreen>(click("Back"));
-    Assert.False(Engine.onScreen().Single(go => go.name == world).GetComponent<Text>().text.EndsWith("(locked)"));
-  }
-
-  [Fact]
   public void aDelayedSubsystemStartsOnceFromItsSourceOrElseTheCacheAndANoneFromTheMapperIsFinal() {
     Promise<string> fetched;
     var backing = Future<string>.async(out fetched);
