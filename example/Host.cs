@@ -49,6 +49,7 @@ namespace Example {
         || platform == RuntimePlatform.OSXEditor;
       PlayerPrefs.file = prefsFile;
       var edition = JsonDocument.Parse(File.ReadAllText(dataFile(flavor.ToString().ToLowerInvariant())));
+      Engine.addResource("LORVARELGame BlockUI", prefab<com.beltelor.LORVARELGame.LORVARELGameBlockUI>("LORVARELGame BlockUI"));
       Engine.addScene(SRScenes.Loader.name, buildLoader);
       Engine.addScene("Main", () => buildMain(edition.RootElement));
       foreach (var world in edition.RootElement.GetProperty("worlds").EnumerateArray()) {

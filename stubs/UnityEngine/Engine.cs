@@ -1,4 +1,4 @@
-// Stands in for Unity's player loop: the host-facing frame loop, component lifecycle and scenes.
+// Stands in for Unity's player loop: the host-facing frame loop, component lifecycle, scenes and resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +14,7 @@ namespace UnityEngine {
     static readonly List<GameObject> deferred = new List<GameObject>();
     static readonly List<Object> toDestroy = new List<Object>();
     static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+    internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
     static int deferDepth;
     static bool targetSet;
     static SceneData target;
@@ -28,6 +29,9 @@ namespace UnityEngine {
 
     // Registers a scene that SceneManager can load by name; `build` creates its root objects.
     public static void addScene(string name, Action build) { SceneManager.register(name, build); }
+
+    // Makes `asset` what Resources.Load returns for `path`.
+    public static void addResource(string path, Object asset) { resources[path] = asset; }
 
     // Runs `build` with new objects created as assets (prefabs): outside every scene, never awoken or updated.
     public static T prefab<T>(Func<T> build) {
@@ -156,6 +160,7 @@ namespace UnityEngine {
       foreach (var go in all.ToArray()) destroyNow(go);
       all.Clear();
       toDestroy.Clear();
+      resources.Clear();
       errors.Clear();
       openedUrls.Clear();
       Coroutines.running.Clear();

@@ -1,6 +1,9 @@
-// Stands in for Unity's Resources: no asset is registered, so every load finds nothing.
+// Stands in for Unity's Resources: assets that the host registers by path (Engine.addResource).
 namespace UnityEngine {
   public static class Resources {
-    public static T Load<T>(string path) where T : Object { return null; }
+    public static T Load<T>(string path) where T : Object {
+      if (!Engine.resources.TryGetValue(path, out var asset)) return null;
+      return asset as T ?? (asset as GameObject)?.GetComponent<T>();
+    }
   }
 }

@@ -9,5 +9,9 @@ namespace com.beltelor.LORVARELGame {
   /// <summary>How the UI is blocked: whether the spinner shows.</summary>
   public struct BlockUI {
     public readonly bool showSpinner;
+
+    public BlockUI(bool showSpinner) {
+      this.showSpinner = showSpinner;
+    }
   }
 }
