@@ -2,8 +2,7 @@
 namespace UnityEngine {
   public static class Resources {
     public static T Load<T>(string path) where T : Object {
-      if (!Engine.resources.TryGetValue(path, out var asset)) return null;
-      return asset as T ?? (asset as GameObject)?.GetComponent<T>();
+      return Engine.resources.TryGetValue(path, out var asset) ? asset as T : null;
     }
   }
 }
