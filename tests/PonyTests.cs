@@ -71,6 +71,11 @@ public class PonyTests {
     Engine.runFor(1);
     Assert.Equal("idle", animation.AnimationName);
     Assert.InRange(trail.startWidth, .1f, .12f);
+    // A paused frame (no time passes) leaves the trail as it was.
+    Time.timeScale = 0;
+    Engine.runFor(.1f);
+    Time.timeScale = 1;
+    Assert.InRange(trail.startWidth, .1f, .12f);
     // Gas held to the end: the run speeds up and the trail widens with the speed.
     Engine.onScreen().Single(go => go.name == "gas").GetComponent<PedalButton>().OnPointerDown(null);
     var seen = new List<string> {"idle"};

@@ -23,6 +23,8 @@ namespace Assets.Code.Components {
         }
         
         public void LateUpdate() {
+            // A paused frame (time scale zero) passes no time, so there is no speed to measure.
+            if (Time.deltaTime == 0) return;
             var t = this.transform.position;
             // Speed in world units per second from the last frame's movement.
             var speed = (t - lastPos).magnitude / Time.deltaTime;

@@ -259,7 +259,8 @@ namespace Assets.Code.Init {
         // fetchGeocode may already have written a fresh value into that cache, which would select
         // the shorter wait.
         var gameCfgMaxWaitForTime =
-          configFetchMaxTime(LORVARELGeocoder.cache.read.isDefined) + configFetchMaxTime(gameCfgHasCache);
+          (LORVARELGeocoder.cache.read.isDefined ? waitForGeocodingCachedS : waitForGeocodingNotCachedS)
+          + configFetchMaxTime(gameCfgHasCache);
 
         // Polling is measured from configsStart, before the geocode wait, so the budget is the
         // geocode timeout plus the config timeout. For example, with nothing cached it is 10 + 10

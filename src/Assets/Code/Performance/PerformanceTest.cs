@@ -52,6 +52,7 @@ namespace Assets.Code.Performance {
 
     void endPhysics() {
       if (this.physicsStarted) {
+        this.physicsStarted = false;
         var diff = Time.realtimeSinceStartup - this.physicsStart;
         if (!startedRecording) {
           startedRecording = true;

@@ -15,7 +15,7 @@ namespace Assets.Code.Screens.Coins
     public class BuyBoxScreen : Screen
     {
         public BuySupriseBoxBinding buySupriseBoxBinding;
-        Transform stopAnimationPosition;
+        Vector3 stopAnimationPosition;
 
         /// <summary>
         /// True only once the show animation has completed, and false again after hiding.
@@ -54,7 +54,7 @@ namespace Assets.Code.Screens.Coins
             buySupriseBoxBinding.gameObject.SetActive(false);
             buySupriseBoxBinding.delayStuff.SetActive(false);
 
-            stopAnimationPosition = buySupriseBoxBinding.boxGameObject.transform;
+            stopAnimationPosition = buySupriseBoxBinding.boxGameObject.transform.localPosition;
 
             buySupriseBoxBinding.closeButton.onClick.subscribe((_) =>
             {
@@ -68,7 +68,7 @@ namespace Assets.Code.Screens.Coins
             // Hidden again on every show, so isActive reads false until the intro tween completes.
             buySupriseBoxBinding.delayStuff.gameObject.SetActive(false);
 
-            buySupriseBoxBinding.boxGameObject.transform.localPosition = stopAnimationPosition.localPosition;
+            buySupriseBoxBinding.boxGameObject.transform.localPosition = stopAnimationPosition;
             buySupriseBoxBinding.boxGameObject.transform.localScale = Vector3.one;
 
             // From() tweens from the given values back to the current ones, so the box flies in

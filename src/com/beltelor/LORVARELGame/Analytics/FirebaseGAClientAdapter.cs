@@ -38,6 +38,7 @@ namespace com.beltelor.LORVARELGame.Analytics {
         return;
       }
       var errors = evtOrErr.leftOrThrow.mkString("\n");
+      log.error($"Firebase event {name} dropped: {errors}");
     }
 
     #region GA events

@@ -270,9 +270,8 @@ namespace com.beltelor.LORVARELGame.Configuration {
 		}
 
 		public override int GetHashCode() {
-			// Hashes the array, not its elements, so two instances that Equals treats as equal may
-			// still hash differently.
-			return dimensions.GetHashCode();
+			// Hashes the elements, as Equals compares them.
+			return dimensions.Aggregate(0, (hash, dimension) => hash * 31 + dimension.GetHashCode());
 		}
 
 		public static bool operator ==(GADimensionData left, GADimensionData right) {
