@@ -92,7 +92,7 @@ public class AdsTests : IDisposable {
   }
 
   [Fact]
-  public void D1_networksStartAsTheConfigSaysForcedOnesAlwaysAndNoneAtAllWhenAdsAreNever() {
+  public void networksStartAsTheConfigSaysForcedOnesAlwaysAndNoneAtAllWhenAdsAreNever() {
     var ads = start(config(a => a["force-init-networks"] = new List<object> {"admob"}));
     Assert.True(ads.networkInitialized(AdNetwork.RevMob));
     Assert.True(ads.networkInitialized(AdNetwork.OGury));
@@ -112,7 +112,7 @@ public class AdsTests : IDisposable {
   }
 
   [Fact]
-  public void D2_interstitialBannerRewardedAndOfferwallShowUntilNoAdsIsBought() {
+  public void interstitialBannerRewardedAndOfferwallShowUntilNoAdsIsBought() {
     var ads = start(config(offerwall: "test-network"));
     Assert.True(Engine.runUntil(() => ads.incentivizedAdAvailable.value, 3));
     Engine.runFor(0.2f);
@@ -136,7 +136,7 @@ public class AdsTests : IDisposable {
   }
 
   [Fact]
-  public void D3_everyListedNetworkStartsOnAndroidThroughItsStandIn() {
+  public void everyListedNetworkStartsOnAndroidThroughItsStandIn() {
     AdNetworkProvider.enableAllAdNetworks.value = true;
     try {
       var ads = start(config());
@@ -150,7 +150,7 @@ public class AdsTests : IDisposable {
   }
 
   [Fact]
-  public void D4_theAgeQuestionAsksUntilAnsweredAndReportsTheAnswer() {
+  public void theAgeQuestionAsksUntilAnsweredAndReportsTheAnswer() {
     AgeQuestionAdNet.prefab = F.some(Engine.prefab(() => {
       var go = new GameObject("AgeQuestion");
       var b = go.AddComponent<AgeQuestionBinding>();
@@ -186,7 +186,7 @@ public class AdsTests : IDisposable {
   }
 
   [Fact]
-  public void E2_inTheEditorTheFakeAdsAskThroughDialogs() {
+  public void inTheEditorTheFakeAdsAskThroughDialogs() {
     Application.isEditor = true;
     var dialogPrefab = Engine.prefab(() => {
       var go = new GameObject("Dialog", typeof(RectTransform));

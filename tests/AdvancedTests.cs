@@ -62,7 +62,7 @@ public class AdvancedTests {
     Object.FindObjectOfType<LevelFinishedScreenAdvanced>().GetComponentsInChildren<StarWithParticlesBinding>(true).Select(s => s.animation.transform.localScale).ToArray();
 
   [Fact]
-  public void S1_advancedStartsToTheStartScreenAndLeadsToItsLevelSelect() {
+  public void advancedStartsToTheStartScreenAndLeadsToItsLevelSelect() {
     StartTests.start(flavor: GameFlavor.ADVANCED);
     Assert.IsType<StartScreen>(Host.activeScreen);
     Assert.False(SceneManager.GetSceneByName("Loader").isLoaded);
@@ -75,7 +75,7 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V1_V2_aLevelCostsOneFuelALostRunSavesNoStarAndAnEmptyTankOpensTheRefillPanel() {
+  public void aLevelCostsOneFuelALostRunSavesNoStarAndAnEmptyTankOpensTheRefillPanel() {
     start(fuel: 2);
     toLevelSelect();
     Assert.IsType<PlayScreen>(play("level 1"));
@@ -115,7 +115,7 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V1_aConfigWithFreeRefillsOffersThemInsteadOfTheStoreAndTheAd() {
+  public void aConfigWithFreeRefillsOffersThemInsteadOfTheStoreAndTheAd() {
     start(fuel: 0);
     toLevelSelect();
     var levelSelect = (LevelSelectScreenAdvanced) Object.FindObjectOfType<LevelSelectScreenForwarder>().currentScreen;
@@ -131,7 +131,7 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V1_fuelRefillsByTheClockAndTheRefillPanelCountsDown() {
+  public void fuelRefillsByTheClockAndTheRefillPanelCountsDown() {
     start(fuel: 0, refilledSecondsAgo: 2 * 240 + 10);
     Engine.runFor(1.5f);
     Assert.Equal(2, fuel);
@@ -141,7 +141,7 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V1_anotherWorldsLevelSelectKeepsTheFuelRules() {
+  public void anotherWorldsLevelSelectKeepsTheFuelRules() {
     start(fuel: 0);
     click("start");
     click("canyon");
@@ -154,7 +154,7 @@ public class AdvancedTests {
   }
 
   [Fact]
-  public void V2_playedLevelsShowGoalsStarsBestTimeAndRecordAndCountFlips() {
+  public void playedLevelsShowGoalsStarsBestTimeAndRecordAndCountFlips() {
     start(fuel: 5);
     toLevelSelect();
     click("level 1");

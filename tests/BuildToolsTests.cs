@@ -37,7 +37,7 @@ public class BuildToolsTests : IDisposable {
       (deps ?? new AppPartType[0]).ToImmutableList(), (conflicts ?? new AppPartType[0]).ToImmutableList(),
       ImmutableList<PathStr>.Empty);
 
-  [Fact] public void B1_readGivesPartsSortedByName() {
+  [Fact] public void readGivesPartsSortedByName() {
     part("b", info("google_play_services", "library"));
     var admob = part("a", info("admob", "standalone", "\"google_play_services\"", "\"vungle\""));
     Directory.CreateDirectory(Path.Combine(admob, "android", "lib"));
@@ -72,7 +72,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Empty(right(AppParts.read(dir, strictMode: false)).Single().conflictsWith);
   }
 
-  [Fact] public void B2_resolveDependenciesGivesTheClosureOfEnabledParts() {
+  [Fact] public void resolveDependenciesGivesTheClosureOfEnabledParts() {
     var all = new[] {
       mk(AdMob, AppPart.Kind.Standalone, new[] {GooglePlayServices}),
       mk(GooglePlayServices, AppPart.Kind.Library, new[] {Firebase}),
@@ -87,7 +87,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Contains("Can't find part Batch", left(AppParts.resolveDependencies(broken, new[] {Kidoz})).Single());
   }
 
-  [Fact] public void B3_conflictsAmongGivenPartsAndOrphanLibraries() {
+  [Fact] public void conflictsAmongGivenPartsAndOrphanLibraries() {
     var admob = mk(AdMob, AppPart.Kind.Standalone, new[] {GooglePlayServices}, new[] {Vungle, MoPub});
     var parts = new List<AppPart> {
       admob, mk(Vungle, AppPart.Kind.Standalone), mk(GooglePlayServices, AppPart.Kind.Library), mk(Firebase, AppPart.Kind.Library)
@@ -97,7 +97,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Equal(new[] {Firebase}, AppParts.filterOrphans(parts).Select(p => p.type));
   }
 
-  [Fact] public void B4_writtenPartsReadBackTheSame() {
+  [Fact] public void writtenPartsReadBackTheSame() {
     var parts = new[] {
       mk(AdMob, AppPart.Kind.Standalone, new[] {GooglePlayServices, LORVARELGameAds}, new[] {Vungle}),
       mk(GooglePlayServices, AppPart.Kind.Library),
@@ -110,7 +110,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Equal(parts.Select(p => p.ToString()), right(AppParts.read(dir)).Select(p => p.ToString()));
   }
 
-  [Fact] public void B5_gradleText() {
+  [Fact] public void gradleText() {
     Assert.Equal("include ':app', ':ads', ':iap'", GradleTemplates.settingsGradleTemplate("app", new[] {"ads", "iap"}));
     Assert.Contains("android.useDeprecatedNdk=true", GradleTemplates.projectGradleProperties);
     var lib = GradleTemplates.libTemplate(new GradleTemplates.LibTemplateData(
@@ -139,7 +139,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Throws<ArgumentException>(() => ((AndroidPackageType) 9).toGradleArch());
   }
 
-  [Fact] public void B6_googlePlayPublishJson() {
+  [Fact] public void googlePlayPublishJson() {
     var iap = new IAP {
       androidSku = "coins_1", priceEuroCents = 199,
       defaultLanguageListing = new IAPListing {title = "100 \"coins\"", description = ""}
@@ -160,7 +160,7 @@ public class BuildToolsTests : IDisposable {
     Assert.Equal(" ", listing["description"]);
   }
 
-  [Fact] public void B7_definesThatNoGameDefineNamesAreDisabled() {
+  [Fact] public void definesThatNoGameDefineNamesAreDisabled() {
     var defines = new[] {
       new DefineInfo {define = GameDefine.ALL_CONTENT_UNLOCKED}, new DefineInfo {define = (GameDefine) 42}
     };

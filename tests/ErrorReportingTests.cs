@@ -27,7 +27,7 @@ public class ErrorReportingTests {
     return $"{req.HttpMethod} {req.Url.AbsolutePath}\n{req.Headers["X-Sentry-Auth"]}\n{body}";
   }
 
-  // S6: with a DSN, an exception thrown in a component's Update is posted to its store URL with its keys, once.
+  // With a DSN, an exception thrown in a component's Update is posted to its store URL with its keys, once.
   [Fact]
   public void anExceptionThrownInUpdateIsPostedToTheDsn() {
     var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -45,7 +45,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F2_theBoxCostsItsPriceTheFirstCarIsFreeOthersCostCoinsAndAShortRoundEndsWithGreat() {
+  public void theBoxCostsItsPriceTheFirstCarIsFreeOthersCostCoinsAndAShortRoundEndsWithGreat() {
     StartTests.start(coins: 2000);
     click("start");
     click("hills");
@@ -86,7 +86,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F2_F3_tooFewCoinsForTheBoxOffersCoinsAnUnpaidPackFailsAndThePlayerGetsBack() {
+  public void tooFewCoinsForTheBoxOffersCoinsAnUnpaidPackFailsAndThePlayerGetsBack() {
     StartTests.start(coins: 300);
     click("start");
     click("hills");
@@ -105,7 +105,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F3_aPaidPackFromTheWalletCreditsItsCoinsAndBonusAndGoesBack() {
+  public void aPaidPackFromTheWalletCreditsItsCoinsAndBonusAndGoesBack() {
     StartTests.start(coins: 5);
     Engine.runFor(.5f);  // the shop's own start-up tween
     Assert.IsType<BuyCoinsScreen>(click("buyCoins"));
@@ -116,7 +116,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F4_aWorldBoughtWithCoinsAfterTheConfirmationStaysAfterARestart() {
+  public void aWorldBoughtWithCoinsAfterTheConfirmationStaysAfterARestart() {
     StartTests.start(coins: 5500);
     click("start");
     var world = StartTests.lockedWorld();
@@ -134,7 +134,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F4_coinsBoughtFromTheWorldPromptBuyTheWorld() {
+  public void coinsBoughtFromTheWorldPromptBuyTheWorld() {
     StartTests.start(coins: 4000);
     click("start");
     click(StartTests.lockedWorld());
@@ -148,7 +148,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F4_beforeAdsTheUnlockOffersNoAdAndTodaysWorldIsFreeForTheDay() {
+  public void beforeAdsTheUnlockOffersNoAdAndTodaysWorldIsFreeForTheDay() {
     StartTests.start();
     click("start");
     var worlds = Object.FindObjectOfType<Main>().gameData.worlds.Select(w => w.prefix).ToArray();
@@ -175,7 +175,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F1_aWatchedRewardedAdDoublesTheWonCoinsAndAnUnwatchedOneDoesNot() {
+  public void aWatchedRewardedAdDoublesTheWonCoinsAndAnUnwatchedOneDoesNot() {
     StartTests.start();
     // With every car of the world's type owned, the prize box holds coins.
     foreach (var car in new[] {"pickup", "monster", "buggy"}) PlayerPrefs.SetInt("car-permanent|fkrs.car." + car, 1);
@@ -195,7 +195,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F4_M3_aRewardedAdUnlocksAWorldForAWhileAndAnUnlockRunOutDuringALevelSaysTimeOver() {
+  public void aRewardedAdUnlocksAWorldForAWhileAndAnUnlockRunOutDuringALevelSaysTimeOver() {
     StartTests.start();
     PlayTests.toLevel1();
     click("Back");
@@ -226,7 +226,7 @@ public class FkrsTests {
   }
 
   [Fact]
-  public void F5_aLockedCarsCoinButtonOpensTheBuyBox() {
+  public void aLockedCarsCoinButtonOpensTheBuyBox() {
     StartTests.start();
     click("start");
     click("hills");

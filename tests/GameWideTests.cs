@@ -9,7 +9,7 @@ using Example;
 using UnityEngine;
 using Xunit;
 
-// The game-wide calls of LORVARELGame (G1, G2), with the engine set up as the example sets it up.
+// The game-wide calls of LORVARELGame, with the engine set up as the example sets it up.
 [Collection("Engine")]
 public class GameWideTests {
   static void setup() {

@@ -30,7 +30,7 @@ public class MenuTests {
     Engine.onScreen().Single(go => go.name == name).GetComponent<Text>().text.EndsWith("(locked)");
 
   [Fact]
-  public void M2_settingsTogglesAreSavedAndCloseGoesBackOnce() {
+  public void settingsTogglesAreSavedAndCloseGoesBackOnce() {
     StartTests.start();
     Assert.IsType<SettingsScreen>(click("Settings"));
     var music = Object.FindObjectOfType<Main>().backgroundAudio;
@@ -53,7 +53,7 @@ public class MenuTests {
   }
 
   [Fact]
-  public void M3_M4_anUnlockedWorldAndCarLeadOnAndLockedOnesOpenTheirUnlockScreens() {
+  public void anUnlockedWorldAndCarLeadOnAndLockedOnesOpenTheirUnlockScreens() {
     StartTests.start();
     click("start");
     Assert.IsType<WorldUnlockScreen>(click(StartTests.lockedWorld()));
@@ -66,7 +66,7 @@ public class MenuTests {
   }
 
   [Fact]
-  public void M5_aLockedLevelCannotBePlayedAndAnUnlockedOneLoadsItsScene() {
+  public void aLockedLevelCannotBePlayedAndAnUnlockedOneLoadsItsScene() {
     StartTests.start();
     click("start");
     click("hills");
@@ -78,7 +78,7 @@ public class MenuTests {
   }
 
   [Fact]
-  public void U2_U3_theGateRefusesAWrongAnswerAndAnUnpaidPurchaseFailsButAPaidOneUnlocks() {
+  public void theGateRefusesAWrongAnswerAndAnUnpaidPurchaseFailsButAPaidOneUnlocks() {
     StartTests.start();
     click("start");
     var world = StartTests.lockedWorld();
@@ -102,7 +102,7 @@ public class MenuTests {
   }
 
   [Fact]
-  public void U5_theFullGameUnlocksEveryWorldAndCar() {
+  public void theFullGameUnlocksEveryWorldAndCar() {
     StartTests.start();
     click("start");
     OpenIAB.nextPurchaseSucceeds();

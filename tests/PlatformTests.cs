@@ -28,7 +28,7 @@ public class PlatformTests : System.IDisposable {
   static bool onScreen(string name) => Engine.onScreen().Any(go => go.name.Replace("(Clone)", "") == name);
 
   [Fact]
-  public void R2_androidStartsOnTheDeviceStandIn() {
+  public void androidStartsOnTheDeviceStandIn() {
     start(RuntimePlatform.Android);
     Engine.runFor(1);
     Assert.IsType<StartScreen>(Host.activeScreen);
@@ -53,7 +53,7 @@ public class PlatformTests : System.IDisposable {
   }
 
   [Fact]
-  public void D3_fromTheSecondLevelLoadTheConfiguredNetworksShowABannerOnCarSelectAndARewardedVideo() {
+  public void fromTheSecondLevelLoadTheConfiguredNetworksShowABannerOnCarSelectAndARewardedVideo() {
     start(RuntimePlatform.Android);
     foreach (var name in new[] {"start", "hills", "Jeep"}) StartTests.click(name);
     for (var n = 1; n <= 2; n++) {
@@ -75,7 +75,7 @@ public class PlatformTests : System.IDisposable {
   }
 
   [Fact]
-  public void M2_iosShowsRestorePurchasesInSettingsAndRestores() {
+  public void iosShowsRestorePurchasesInSettingsAndRestores() {
     start(RuntimePlatform.IPhonePlayer);
     Assert.True(Host.click("Settings"));
     Engine.runFor(.5f);

@@ -28,7 +28,7 @@ public class PlayTests {
     o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
 
   [Fact]
-  public void P1_P2_S4_D2_aLostRunSavesNoProgressAndAWonOneUnlocksTheNextLevel() {
+  public void aLostRunSavesNoProgressAndAWonOneUnlocksTheNextLevel() {
     StartTests.start();
     toLevel1();
     Host.hold("brake", 4);
@@ -59,7 +59,7 @@ public class PlayTests {
   }
 
   [Fact]
-  public void P1_F1_theThirdWinWinsALockedCarAndHomeGoesBackToCarSelect() {
+  public void theThirdWinWinsALockedCarAndHomeGoesBackToCarSelect() {
     StartTests.start();
     PlayerPrefs.SetInt("finished-times", 2);
     toLevel1();
@@ -86,7 +86,7 @@ public class PlayTests {
   }
 
   [Fact]
-  public void P3_theLevelsPartsWorkInAPlayedLevel() {
+  public void theLevelsPartsWorkInAPlayedLevel() {
     StartTests.start();
     toLevel1();
     var ground = Object.FindObjectOfType<Ferr2DT_PathTerrain>().gameObject;

@@ -22,7 +22,7 @@ public class PonyTests {
   }
 
   [Fact]
-  public void S1_M1_M3_ponyStartsAndPlayLeadsThroughTheCustomiseScreenToLevelSelect() {
+  public void ponyStartsAndPlayLeadsThroughTheCustomiseScreenToLevelSelect() {
     StartTests.start(flavor: GameFlavor.PONY);
     Assert.IsType<StartScreen>(Host.activeScreen);
     Assert.False(SceneManager.GetSceneByName("Loader").isLoaded);
@@ -40,7 +40,7 @@ public class PonyTests {
   }
 
   [Fact]
-  public void Y1_anItemChosenByTabAndColourIsKeptAndWornByThePonyInALevel() {
+  public void anItemChosenByTabAndColourIsKeptAndWornByThePonyInALevel() {
     var sky = customise().colors[2];
     click("hair");
     click("sky");
@@ -60,7 +60,7 @@ public class PonyTests {
   }
 
   [Fact]
-  public void P1_P3_thePonyStandsRunsAndLeapsOffAHillToTheFinishAndHomeLeadsToWorldSelect() {
+  public void thePonyStandsRunsAndLeapsOffAHillToTheFinishAndHomeLeadsToWorldSelect() {
     StartTests.start(flavor: GameFlavor.PONY);
     click("start");
     click("play");
@@ -97,7 +97,7 @@ public class PonyTests {
   }
 
   [Fact]
-  public void Y1_aFreeItemOffersTheFullGameUntilAdsAreUpThenComesWithARewardedAdAndStaysUnlocked() {
+  public void aFreeItemOffersTheFullGameUntilAdsAreUpThenComesWithARewardedAdAndStaysUnlocked() {
     customise();
     click("eyes");
     Assert.IsType<ParentalGateScreen>(click("akis_3"));

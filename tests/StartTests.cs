@@ -55,7 +55,7 @@ public class StartTests {
   static bool onScreen(string name) => Engine.onScreen().Any(go => go.name.Replace("(Clone)", "") == name);
 
   [Fact]
-  public void S1_fkrsStartsStageByStageToTheStartScreenAndRemovesTheLoader() {
+  public void fkrsStartsStageByStageToTheStartScreenAndRemovesTheLoader() {
     var statuses = start();
     var texts = statuses.Select(s => s.Substring(0, s.LastIndexOf(" ["))).Distinct().ToList();
     Assert.Equal(stages, texts);
@@ -68,7 +68,7 @@ public class StartTests {
   }
 
   [Fact]
-  public void S4_theTlpgameConfigAndAdsWaitForTheConfiguredLevelLoads() {
+  public void theTlpgameConfigAndAdsWaitForTheConfiguredLevelLoads() {
     start();
     Engine.runFor(3);
     // The game config says: the tlpgame config at the first level load, ads at the second. Before
@@ -80,7 +80,7 @@ public class StartTests {
   }
 
   [Fact]
-  public void M1_playLeadsToWorldSelectAndRateUsAsks() {
+  public void playLeadsToWorldSelectAndRateUsAsks() {
     start();
     Assert.IsType<WorldSelectScreen>(click("start"));
     click("Back");
@@ -94,7 +94,7 @@ public class StartTests {
   }
 
   [Fact]
-  public void M6_backReturnsThroughTheHistoryAndIsHiddenOnTheStartScreen() {
+  public void backReturnsThroughTheHistoryAndIsHiddenOnTheStartScreen() {
     start();
     Assert.False(onScreen("Back"));
     click("start");
@@ -107,7 +107,7 @@ public class StartTests {
   }
 
   [Fact]
-  public void M7_dialogsShowTextAndButtonsAndBackClosesTheNewest() {
+  public void dialogsShowTextAndButtonsAndBackClosesTheNewest() {
     start();
     click("start");
     click(lockedWorld());
@@ -133,7 +133,7 @@ public class StartTests {
   }
 
   [Fact]
-  public void M8_rateUsAfterALevelWaitsForTheConfiguredDelay() {
+  public void rateUsAfterALevelWaitsForTheConfiguredDelay() {
     start();
     var rateUs = Object.FindObjectOfType<Main>().rateUs;
     rateUs.show(false);
@@ -199,9 +199,9 @@ public class StartTests {
     void FixedUpdate() { System.Threading.Thread.Sleep(5); Destroy(this); }
   }
 
-  // E1: the editor's bar shows each frame's slowest physics step, 100 pixels a millisecond, red from 2 ms.
+  // The editor's bar shows each frame's slowest physics step, 100 pixels a millisecond, red from 2 ms.
   [Fact]
-  public void E1_theEditorsPerformanceBarShowsEachFramesSlowestPhysicsStep() {
+  public void theEditorsPerformanceBarShowsEachFramesSlowestPhysicsStep() {
     start();
     (Rect position, Color color) bar() => Engine.guiBoxes.Single();
     new GameObject("Slow step").AddComponent<SlowStep>();
