@@ -159,7 +159,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         CreateBannerFns setupBanners = null, Fn<Data, InterstitialFns> setupInterstitials = null,
         Fn<Data, IncentivizedFns> setupIncentivized = null, Fn<Data, LorvarelOfferwall> setupOfferwall = null
       ) : this(
-        adNetwork, supportedPlatforms, config => F.some(initializer(config)),
+        adNetwork, supportedPlatforms, initData => F.some(initializer(initData)),
         setupBanners, setupInterstitials, setupIncentivized, setupOfferwall
       ) { }
 
