@@ -44,21 +44,21 @@ namespace com.beltelor.LORVARELGame.Analytics {
     #region GA events
 
     public void Event(GAEvent data) {
-      var value = FirebaseEvent.createEmptyParams();
+      var parameters = FirebaseEvent.createEmptyParams();
       // All GA hit kinds share the event name "event", told apart by this type parameter.
-      value.Add("type", FirebaseEvent.param("event"));
-      if (data.category != null) value.Add("category", FirebaseEvent.param(data.category));
-      if (data.action != null) value.Add("action", FirebaseEvent.param(data.action));
-      if (data.label != null) value.Add("label", FirebaseEvent.param(data.label));
-      if (data.value != null) value.Add("value", FirebaseEvent.param(data.value.Value));
-      Event("event", value);
+      parameters.Add("type", FirebaseEvent.param("event"));
+      if (data.category != null) parameters.Add("category", FirebaseEvent.param(data.category));
+      if (data.action != null) parameters.Add("action", FirebaseEvent.param(data.action));
+      if (data.label != null) parameters.Add("label", FirebaseEvent.param(data.label));
+      if (data.value != null) parameters.Add("value", FirebaseEvent.param(data.value.Value));
+      Event("event", parameters);
     }
 
     public void AppView(GAAppView data) {
-      var value = FirebaseEvent.createEmptyParams();
+      var parameters = FirebaseEvent.createEmptyParams();
       // Trim.Right is passed for the screen name.
-      if (data.screenName != null) value.Add("screen_name", FirebaseEvent.param(data.screenName, FirebaseEvent.Trim.Right));
-      Event("app_view", value);
+      if (data.screenName != null) parameters.Add("screen_name", FirebaseEvent.param(data.screenName, FirebaseEvent.Trim.Right));
+      Event("app_view", parameters);
     }
 
     public void Item(GAItem data) {
@@ -67,14 +67,14 @@ namespace com.beltelor.LORVARELGame.Analytics {
     }
 
     public void Timing(GATiming data) {
-      var value = FirebaseEvent.createEmptyParams();
-      value.Add("type", FirebaseEvent.param("timing"));
+      var parameters = FirebaseEvent.createEmptyParams();
+      parameters.Add("type", FirebaseEvent.param("timing"));
       // time_ms is always sent. The other timing fields are only sent when not null.
-      value.Add("time_ms", FirebaseEvent.param(data.timeMs));
-      if (data.category != null) value.Add("category", FirebaseEvent.param(data.category));
-      if (data.name != null) value.Add("name", FirebaseEvent.param(data.name));
-      if (data.label != null) value.Add("label", FirebaseEvent.param(data.label));
-      Event("timing", value);
+      parameters.Add("time_ms", FirebaseEvent.param(data.timeMs));
+      if (data.category != null) parameters.Add("category", FirebaseEvent.param(data.category));
+      if (data.name != null) parameters.Add("name", FirebaseEvent.param(data.name));
+      if (data.label != null) parameters.Add("label", FirebaseEvent.param(data.label));
+      Event("timing", parameters);
     }
 
     #endregion
