@@ -70,8 +70,7 @@ namespace com.beltelor.LORVARELGame.BuildTools {
         readKey(key, () => F.emptyList<object>())
           .asValidation()
           .flatMapRight(objList => objList.Select(o => {
-            var s = o.cast<object>().toE<string>();
-            return s.flatMapRight(s_ => s_.parseAppPartType().mapLeft(self.addInfoFilePathToError)).asValidation();
+            return o.cast<object>().toE<string>().flatMapRight(s => s.parseAppPartType().mapLeft(self.addInfoFilePathToError)).asValidation();
           }).sequence());
     }
 
@@ -129,13 +128,12 @@ namespace com.beltelor.LORVARELGame.BuildTools {
 
       // Parts are ordered by their type's string with ordinal comparison, so the order is the same
       // on every machine.
-      var res =
+      return
         partsE.mapRight(l => l.ToImmutableSortedSet(Lambda.comparer((AppPart p1, AppPart p2) =>
           string.Compare(
             p1.type.asString(), p2.type.asString(), StringComparison.Ordinal
           ).asCmpRes()
         )));
-      return res;
     }
 
     public static void write(IEnumerable<AppPart> parts) {
@@ -147,8 +145,7 @@ namespace com.beltelor.LORVARELGame.BuildTools {
     ) {
       var dict = allParts.ToDictionary(_ => _.type);
       Func<AppPartType, Either<ImmutableList<string>, AppPart>> get = type => {
-        var c = dict.get(type);
-        return c.fold(
+        return dict.get(type).fold(
           () => string.Format("Can't find part {0} in all parts!", type).left().r<AppPart>(),
           part => part.right().l<string>()
         ).asValidation();
