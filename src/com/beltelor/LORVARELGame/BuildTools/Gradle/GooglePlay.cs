@@ -19,8 +19,7 @@ namespace com.beltelor.LORVARELGame.BuildTools.Gradle {
         ["iaps"] = iaps.Select(toJson).ToList()
       };
 
-      var json = Json.Serialize(data);
-      return json;
+      return Json.Serialize(data);
     }
 
     /// <summary>
