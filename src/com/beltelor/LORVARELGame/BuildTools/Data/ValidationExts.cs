@@ -14,8 +14,8 @@ namespace com.beltelor.LORVARELGame.BuildTools.Data {
       validation.voidFold(
         errs => {
           var title = $"Errors while {name}!";
-          var paths = errs.mkString("\n- ", "- ");
-          Debug.LogError($"{title}\n\n{paths}");
+          var errorList = errs.mkString("\n- ", "- ");
+          Debug.LogError($"{title}\n\n{errorList}");
         },
         onSuccess
       );
