@@ -89,7 +89,7 @@ namespace com.beltelor.LORVARELGame {
                 var main = dc.registrarFor("LORVARELGame");
 
                 main.register("App Version", () => appVersion);
-                main.register("LORVARELConfig Version", () => 27);
+                main.register("LORVARELConfig Version", () => LORVARELConfig.version);
                 main.register("Analytics ID", () => LORVARELGameAnalytics.clientId);
                 main.register("Config geocoding result",
                     () => {
