@@ -93,8 +93,7 @@ namespace com.beltelor.LORVARELGame {
                 main.register("Analytics ID", () => LORVARELGameAnalytics.clientId);
                 main.register("Config geocoding result",
                     () => {
-                        var c = configuration.value;
-                        return c.flatMap(r => r.geocodeResult);
+                        return configuration.value.flatMap(r => r.geocodeResult);
                     }
                 );
                 // Five presses are needed to wipe PlayerPrefs, to guard against a stray tap. The
@@ -116,8 +115,7 @@ namespace com.beltelor.LORVARELGame {
                 );
 
                 // Ads debugging options
-                var adsStr = $"{nameof(LORVARELGame)} - Ads";
-                var ads = dc.registrarFor(adsStr);
+                var ads = dc.registrarFor($"{nameof(LORVARELGame)} - Ads");
                 ads.register("adNetworkLogging?", () => adNetworkLogging.value);
                 foreach (var v in DConsole.bools) {
                     // Copy the loop variable so that each entry's closure captures its own value.
@@ -215,8 +213,7 @@ namespace com.beltelor.LORVARELGame {
 
                 // Stop any fade still running so that two coroutines never fight over the volume.
                 coroutineData.each(t => {
-                    var c = t._2;
-                    c.stop();
+                    t._2.stop();
                 });
 
                 // Record the level before this fade starts, so the next change can restore it.
