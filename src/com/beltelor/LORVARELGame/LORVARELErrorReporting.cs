@@ -22,13 +22,12 @@ namespace com.beltelor.LORVARELGame {
                 // DSN means no reporter is registered.
                 Option<ErrorReporter.OnError>
                     onError = eData.sentryDsn.map(dsn =>
-                        (!Log.isDebug
+                        !Log.isDebug
                             ? SentryAPI.createSendOnError(
                                 "tlpgame", dsn.reportingUrl, dsn.keys, eData.appInfo, extraData,
                                 eData.onlySendUniqueErrors
                             )
                             : SentryAPI.createLogOnError("tlpgame", dsn, eData.appInfo, extraData)
-                        ) as ErrorReporter.OnError
                     );
                 onError.each(f => {
                     if (Log.isDebug) Log.rdebug("Registered sentry error reporter");
