@@ -453,8 +453,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
     /// key is read as an absolute value, and if both are missing getFloat fails.
     /// </summary>
     static float rectParam(IConfig cfg, string name, Fn<float, float> percentToAbsolute) {
-      var optF = cfg.optFloat(name).map(percentToAbsolute);
-      return optF.getOrElse(() => cfg.getFloat(name + "-a"));
+      return cfg.optFloat(name).map(percentToAbsolute).getOrElse(() => cfg.getFloat(name + "-a"));
     }
 
     /// <summary>
