@@ -374,7 +374,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
         .Select(optCfg => {
           // A bare string "never" is its own option kind; every other case, including another
           // string, must be a subconfig under "type" with a "kind" key.
-          var question = 
+          var type = 
             optCfg
               .optString("type")
               .filter(s => s == "never")
@@ -389,7 +389,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
                       // An int "timeout" is taken first as seconds; only if it is not an int is
                       // the string "next-session" tried. For example 300 gives 300 seconds, while
                       // "300" as a string matches neither and throws below.
-                      var nextSession = 
+                      var timeout = 
                         kindCfg.optInt("timeout")
                         // parse int to not now
                         .map(seconds => new Either<AgeQuestionCfg.NotNow.NextSession, int>(seconds)) 
@@ -402,7 +402,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
                             )
                           );
                       return new AgeQuestionCfg.NotNow(
-                        timeout: nextSession.getOrThrow(() => new Exception(
+                        timeout: timeout.getOrThrow(() => new Exception(
                           $"Expected 'timeout' to be 'next-session' or (int) seconds, but was '{kindCfg.getObject("timeout")}'!"
                         )),
                         allowSubmit: kindCfg.getBool("allow-submit")
@@ -417,7 +417,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
                 );
               });
           return new AgeQuestionCfg.Opt(
-            optCfg.getString("text"), question
+            optCfg.getString("text"), type
           );
         })
         .ToList()
