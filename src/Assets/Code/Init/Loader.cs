@@ -254,7 +254,7 @@ namespace Assets.Code.Init {
       if (Parts.tlpgame_config) {
         // Only the presence of the cache file is checked here. It decides how long to wait, not
         // which config is used.
-        bool gameCfgHasCache = gameCfgCachePath.exists(p => File.Exists((string) p));
+        bool gameCfgHasCache = gameCfgCachePath.exists(p => File.Exists(p));
         // The geocode part of the budget is chosen from whether a geocode is cached now.
         // fetchGeocode may already have written a fresh value into that cache, which would select
         // the shorter wait.
@@ -294,7 +294,7 @@ namespace Assets.Code.Init {
                                  timing.openScope("LORVARELConfig");
                                  var parsed = parseConfig(cfgSrc, cfg => new LORVARELConfig(cfg, geocodeOpt, noAdsSku), log);
                                  var cacheDesc =
-                                   lorvarelCfgCachePath.exists(p => File.Exists((string) p)) ? "has-cached" : "not-cached";
+                                   lorvarelCfgCachePath.exists(p => File.Exists(p)) ? "has-cached" : "not-cached";
                                  analytics.Event(new GAEvent(C_LOADER, "init-config-tlpgame", cacheDesc));
                                  GC.Collect();
                                  timing.closeScope();

@@ -132,7 +132,7 @@ namespace Assets.Code.Init {
     protected override void nextLevel() {
       // Return to level select first, so the info panel for the next level opens on that screen.
       sc.back();
-      levelSelect.showLevelInfoPanel((LevelId) selectedLevelNumber.next);
+      levelSelect.showLevelInfoPanel(selectedLevelNumber.next);
     }
 
     protected override bool loadSelectedLevel() {

@@ -166,7 +166,7 @@ namespace Assets.Code.Init {
       // This replaces the base handling: the win is recorded on the world, then the results screen
       // shows no advanced result and passes the currency.
       selectedWorld.value.levelCompleted(selectedLevelNumber, data);
-      screens.levelFinished.refresh((LevelId) selectedLevelNumber, data, F.none<AdvancedLevelResult>(),
+      screens.levelFinished.refresh(selectedLevelNumber, data, F.none<AdvancedLevelResult>(),
         F.some(globalCurrency));
     }
   }
