@@ -33,9 +33,8 @@ namespace Assets.Code.Init {
     public Future<Option<AdNetwork>> showInterstitial() {
       // With interstitials turned off, returns None right away and shows no dialog.
       if (!hasInterstitial) return Future.successful(F.none<AdNetwork>());
-      var q = factory.createQuestion("Interstitial shown?", "Yes", "No");
       // Answering "Yes" reports the test network, and "No" gives None.
-      return q.map(b => b.opt(AdNetwork.TestNetwork));
+      return factory.createQuestion("Interstitial shown?", "Yes", "No").map(b => b.opt(AdNetwork.TestNetwork));
     }
 
     readonly IRxRef<bool> _incentivizedAdAvailable = RxRef.a(true);

@@ -202,15 +202,14 @@ namespace Assets.Code.Init {
       // Do game config stuff
       var gameConfigJsonF = fetchConfig(
         "game", log, analytics, geocodeF, _geocodeOpt => {
-          var geocodeOpt_ = _geocodeOpt;
           var lorvarelConfigUrls = LORVARELSettings.configurationUrls.game;
 
           var res =
             LORVARELConfigFetcher.fetch(
-              gameCfgVer, geocodeOpt_, waitForBackgroundFetchForCaching, lorvarelConfigUrls
+              gameCfgVer, _geocodeOpt, waitForBackgroundFetchForCaching, lorvarelConfigUrls
             );
 
-          log.debug($"Fetching game configs for {gameCfgVer}, {geocodeOpt_}, " +
+          log.debug($"Fetching game configs for {gameCfgVer}, {_geocodeOpt}, " +
             $"timeout={waitForBackgroundFetchForCaching} from {lorvarelConfigUrls.asString()}"
           );
           return res;

@@ -209,8 +209,7 @@ namespace Assets.Code.Init {
       });
 
       screens.play.finished.subscribe(data => {
-        var won = data.won ? "Won" : "Lost";
-        levelEvent(won);
+        levelEvent(data.won ? "Won" : "Lost");
 
         onLevelCompleted(data);
 

@@ -137,8 +137,7 @@ namespace Assets.Code.Init {
 
     protected override bool loadSelectedLevel() {
       // An empty tank sends the player to the refill panel and nothing is loaded.
-      var refilLEmpty = model.currentFuel.value == 0;
-      if (refilLEmpty) {
+      if (model.currentFuel.value == 0) {
         sc.backTo(screens.levelSelect);
         levelSelect.showRefillPanel();
         return false;
