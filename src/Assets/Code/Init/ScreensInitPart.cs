@@ -136,22 +136,22 @@ namespace Assets.Code.Init {
 
       screens.carSelect.carClick.subscribe(car => {
         selectedCar = car;
-        string andriod_name;
+        string action;
         // Locked cars open the unlock screen, with the car's price, only when it has active
         // buttons. Otherwise the click only records the analytics event.
         if (car.isUnlocked.value) {
-          andriod_name = "Selected";
+          action = "Selected";
 
           sc.changeScreen(screens.levelSelect);
         }
         else {
-          andriod_name = "SelectedLocked";
+          action = "SelectedLocked";
           if (screens.carUnlock.hasActiveButtons) {
             sc.changeScreen(screens.carUnlock.tap(a => a.setItemPrice(car.purchaseInfo)));
           }
         }
 
-        carGAEvent(andriod_name);
+        carGAEvent(action);
       });
       screens.worldSelect.worldClick.subscribe(w => {
         // Ignores clicks that arrive when world select is no longer the active screen, such as a
@@ -314,9 +314,9 @@ namespace Assets.Code.Init {
     }
 
     protected virtual void onLevelCompleted(LevelCompletedData data) {
-      var ar = selectedWorld.value.levelCompleted(selectedLevelNumber, data);
+      var advancedResult = selectedWorld.value.levelCompleted(selectedLevelNumber, data);
       screens.levelFinished.refresh(
-        selectedLevelNumber, data, ar, Option<GlobalCurrency>.None
+        selectedLevelNumber, data, advancedResult, Option<GlobalCurrency>.None
       );
     }
 
@@ -375,10 +375,10 @@ namespace Assets.Code.Init {
       return result;
     }
 
-    void levelEvent(string s) {
+    void levelEvent(string action) {
       analytics.client.Event(
         new GAEvent(
-          "Level-v2", s, selectedWorld.value.getLevelLabel(selectedLevelNumber)
+          "Level-v2", action, selectedWorld.value.getLevelLabel(selectedLevelNumber)
         )
       );
     }

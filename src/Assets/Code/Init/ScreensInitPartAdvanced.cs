@@ -112,7 +112,7 @@ namespace Assets.Code.Init {
         case ScreenEventButton.ButtonType.RefillWatchAd:
           // If ads are not initialised, or showIncentivized yields none, the info dialog is shown
           // and no fuel is given.
-          adsPart.ads.value.flatMap(_ => _.showIncentivized()).voidFold(
+          adsPart.ads.value.flatMap(ads => ads.showIncentivized()).voidFold(
             () => dialogFactory.createShortInfo("No videos available.\nTry again later."),
             f => f.onComplete(success => {
               // Fuel is granted and the refill panel closed only when the ad completes

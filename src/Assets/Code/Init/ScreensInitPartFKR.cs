@@ -49,7 +49,7 @@ namespace Assets.Code.Init {
       Analytics analytics,
       ITLPIAB iab,
       Option<BatchOps> batchOpt,
-      IDelayedInitSubsystem<LORVARELConfig> lorvarelConfigOpt,
+      IDelayedInitSubsystem<LORVARELConfig> lorvarelConfig,
       FKRsGameConfig gameConfig,
       DialogFactory dialogFactory,
       GlobalCurrency globalCurrency,
@@ -57,7 +57,7 @@ namespace Assets.Code.Init {
     ) : base(
       gameData, wModels, screens, rateUs, additionalButtonsPanel,
       selectedWorld, isLevelTestMode, adsPart, menuTerrain,
-      buyWholeGameScreens, analytics, iab, batchOpt, lorvarelConfigOpt,
+      buyWholeGameScreens, analytics, iab, batchOpt, lorvarelConfig,
       gameConfig.mapVal(cfg => (GameConfigBase) cfg), dialogFactory,
       additionalScreens, true
     ) {

@@ -43,13 +43,13 @@ namespace Assets.Code.Init {
       ITLPIAB iab,
       Option<BatchOps> batchOpt,
       IDelayedInitSubsystem<LORVARELConfig> lorvarelConfig,
-      PonyGameConfig gameConfigOpt,
+      PonyGameConfig gameConfig,
       DialogFactory dialogFactory
     ) : base(
       gameData, wModels, screens, rateUs, additionalButtonsPanel,
       selectedWorld, isLevelTestMode, adsPart, menuTerrain,
       buyWholeGameScreens, analytics, iab, batchOpt, lorvarelConfig,
-      gameConfigOpt.mapVal(cfg => (GameConfigBase) cfg), dialogFactory, ponyScreen.Yield<Screen>(), true
+      gameConfig.mapVal(cfg => (GameConfigBase) cfg), dialogFactory, ponyScreen.Yield<Screen>(), true
     ) {
       this.ponyScreen = ponyScreen;
       this.unlockedAll = unlockedAll;
