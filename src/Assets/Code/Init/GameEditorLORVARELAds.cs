@@ -21,11 +21,11 @@ namespace Assets.Code.Init {
       // Debug console commands let the availability of interstitials and rewarded ads be read and
       // toggled at runtime.
       instance.onShow += dc => {
-        var registrarFor = dc.registrarFor("GameEditorLORVARELAds");
-        registrarFor.register($"{nameof(hasInterstitial)}?", () => hasInterstitial);
-        foreach (var b in bools) registrarFor.register($"{nameof(hasInterstitial)}={b}", () => hasInterstitial = b);
-        registrarFor.register($"{nameof(_incentivizedAdAvailable)}?", () => _incentivizedAdAvailable);
-        foreach (var b in bools) registrarFor.register($"{nameof(_incentivizedAdAvailable)}={b}", () => _incentivizedAdAvailable.value = b);
+        var registrar = dc.registrarFor("GameEditorLORVARELAds");
+        registrar.register($"{nameof(hasInterstitial)}?", () => hasInterstitial);
+        foreach (var b in bools) registrar.register($"{nameof(hasInterstitial)}={b}", () => hasInterstitial = b);
+        registrar.register($"{nameof(_incentivizedAdAvailable)}?", () => _incentivizedAdAvailable);
+        foreach (var b in bools) registrar.register($"{nameof(_incentivizedAdAvailable)}={b}", () => _incentivizedAdAvailable.value = b);
       };
     }
     public IRxVal<bool> interstitialLoading { get; } = RxRef.a(false);

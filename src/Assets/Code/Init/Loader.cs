@@ -265,8 +265,8 @@ namespace Assets.Code.Init {
         // geocode timeout plus the config timeout. For example, with nothing cached it is 10 + 10
         // = 20 s. After a timeout the loop gives up and parsing falls back to cache or defaults.
         while (gameConfigJsonF.value.isEmpty) {
-          var untilTimeout = Time.realtimeSinceStartup - configsStart;
-          if (untilTimeout <= gameCfgMaxWaitForTime) yield return null;
+          var elapsed = Time.realtimeSinceStartup - configsStart;
+          if (elapsed <= gameCfgMaxWaitForTime) yield return null;
           else break;
         }
 

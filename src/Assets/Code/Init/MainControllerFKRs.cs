@@ -37,7 +37,7 @@ namespace Assets.Code.Init {
       ImmutableArray<IHasBuyWholeGameButton> buyWholeGameScreens,
       IRxRef<bool> unlockedAll, ModelsInitPart modelsInitPart,
       IGAClient gaAnalytics,
-      IDelayedInitSubsystem<LORVARELAds> adsF,
+      IDelayedInitSubsystem<LORVARELAds> ads,
       Option<BatchOps> batchOpt,
       IDelayedInitSubsystem<LORVARELConfig> lorvarelConfig,
       FKRsGameConfig gameConfig,
@@ -71,18 +71,18 @@ namespace Assets.Code.Init {
         backgroundAudio, modelsInitPart, gaAnalytics,
         analytics =>
           new AdsInitPartFKRs(
-            offerwall, noAds, modelsInitPart.wModels, adsF, analytics, unlockScreensWithAds, iab,
+            offerwall, noAds, modelsInitPart.wModels, ads, analytics, unlockScreensWithAds, iab,
             lorvarelConfig.future, gameConfig
           ),
-        (analytics, selectedWorld, ads) =>
+        (analytics, selectedWorld, adsPart) =>
           new ScreensInitPartFKR(
             gameData, modelsInitPart.wModels, screens, rateUs, additionalButtonsPanel, selectedWorld,
-            isLevelTestMode, ads, menuTerrain, buyWholeGameScreens, analytics, iab, batchOpt,
+            isLevelTestMode, adsPart, menuTerrain, buyWholeGameScreens, analytics, iab, batchOpt,
             lorvarelConfig, gameConfig, dialogFactory, currencyManager, additionalScreens
           ),
         (screensPart, analytics) =>
           new PurchasesInitPartFKRs(
-            modelsInitPart.cModels, modelsInitPart.wModels, adsF.future, screens, gameData.iaps, iab,
+            modelsInitPart.cModels, modelsInitPart.wModels, ads.future, screens, gameData.iaps, iab,
             screensPart, noAds, unlockedAll, unlockScreens, buyWholeGameScreens, analytics,
             gameConfig, dialogFactory,
             currencyManager, gameData.currencyModule.buyCoins, buyBoxScreen, buyCoinsScreen
