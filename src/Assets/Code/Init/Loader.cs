@@ -202,15 +202,14 @@ namespace Assets.Code.Init {
       // Do game config stuff
       var gameConfigJsonF = fetchConfig(
         "game", log, analytics, geocodeF, _geocodeOpt => {
-          var geocodeOpt_ = _geocodeOpt;
           var lorvarelConfigUrls = LORVARELSettings.configurationUrls.game;
 
           var res =
             LORVARELConfigFetcher.fetch(
-              gameCfgVer, geocodeOpt_, waitForBackgroundFetchForCaching, lorvarelConfigUrls
+              gameCfgVer, _geocodeOpt, waitForBackgroundFetchForCaching, lorvarelConfigUrls
             );
 
-          log.debug($"Fetching game configs for {gameCfgVer}, {geocodeOpt_}, " +
+          log.debug($"Fetching game configs for {gameCfgVer}, {_geocodeOpt}, " +
             $"timeout={waitForBackgroundFetchForCaching} from {lorvarelConfigUrls.asString()}"
           );
           return res;
@@ -254,7 +253,7 @@ namespace Assets.Code.Init {
       if (Parts.tlpgame_config) {
         // Only the presence of the cache file is checked here. It decides how long to wait, not
         // which config is used.
-        bool gameCfgHasCache = gameCfgCachePath.exists(p => File.Exists((string) p));
+        bool gameCfgHasCache = gameCfgCachePath.exists(p => File.Exists(p));
         // The geocode part of the budget is chosen from whether a geocode is cached now.
         // fetchGeocode may already have written a fresh value into that cache, which would select
         // the shorter wait.
@@ -266,8 +265,8 @@ namespace Assets.Code.Init {
         // geocode timeout plus the config timeout. For example, with nothing cached it is 10 + 10
         // = 20 s. After a timeout the loop gives up and parsing falls back to cache or defaults.
         while (gameConfigJsonF.value.isEmpty) {
-          var untilTimeout = Time.realtimeSinceStartup - configsStart;
-          if (untilTimeout <= gameCfgMaxWaitForTime) yield return null;
+          var elapsed = Time.realtimeSinceStartup - configsStart;
+          if (elapsed <= gameCfgMaxWaitForTime) yield return null;
           else break;
         }
 
@@ -294,7 +293,7 @@ namespace Assets.Code.Init {
                                  timing.openScope("LORVARELConfig");
                                  var parsed = parseConfig(cfgSrc, cfg => new LORVARELConfig(cfg, geocodeOpt, noAdsSku), log);
                                  var cacheDesc =
-                                   lorvarelCfgCachePath.exists(p => File.Exists((string) p)) ? "has-cached" : "not-cached";
+                                   lorvarelCfgCachePath.exists(p => File.Exists(p)) ? "has-cached" : "not-cached";
                                  analytics.Event(new GAEvent(C_LOADER, "init-config-tlpgame", cacheDesc));
                                  GC.Collect();
                                  timing.closeScope();

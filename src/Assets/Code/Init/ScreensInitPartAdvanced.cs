@@ -112,7 +112,7 @@ namespace Assets.Code.Init {
         case ScreenEventButton.ButtonType.RefillWatchAd:
           // If ads are not initialised, or showIncentivized yields none, the info dialog is shown
           // and no fuel is given.
-          adsPart.ads.value.flatMap(_ => _.showIncentivized()).voidFold(
+          adsPart.ads.value.flatMap(ads => ads.showIncentivized()).voidFold(
             () => dialogFactory.createShortInfo("No videos available.\nTry again later."),
             f => f.onComplete(success => {
               // Fuel is granted and the refill panel closed only when the ad completes
@@ -132,13 +132,12 @@ namespace Assets.Code.Init {
     protected override void nextLevel() {
       // Return to level select first, so the info panel for the next level opens on that screen.
       sc.back();
-      levelSelect.showLevelInfoPanel((LevelId) selectedLevelNumber.next);
+      levelSelect.showLevelInfoPanel(selectedLevelNumber.next);
     }
 
     protected override bool loadSelectedLevel() {
       // An empty tank sends the player to the refill panel and nothing is loaded.
-      var refilLEmpty = model.currentFuel.value == 0;
-      if (refilLEmpty) {
+      if (model.currentFuel.value == 0) {
         sc.backTo(screens.levelSelect);
         levelSelect.showRefillPanel();
         return false;

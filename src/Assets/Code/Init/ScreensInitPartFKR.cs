@@ -49,7 +49,7 @@ namespace Assets.Code.Init {
       Analytics analytics,
       ITLPIAB iab,
       Option<BatchOps> batchOpt,
-      IDelayedInitSubsystem<LORVARELConfig> lorvarelConfigOpt,
+      IDelayedInitSubsystem<LORVARELConfig> lorvarelConfig,
       FKRsGameConfig gameConfig,
       DialogFactory dialogFactory,
       GlobalCurrency globalCurrency,
@@ -57,7 +57,7 @@ namespace Assets.Code.Init {
     ) : base(
       gameData, wModels, screens, rateUs, additionalButtonsPanel,
       selectedWorld, isLevelTestMode, adsPart, menuTerrain,
-      buyWholeGameScreens, analytics, iab, batchOpt, lorvarelConfigOpt,
+      buyWholeGameScreens, analytics, iab, batchOpt, lorvarelConfig,
       gameConfig.mapVal(cfg => (GameConfigBase) cfg), dialogFactory,
       additionalScreens, true
     ) {
@@ -166,7 +166,7 @@ namespace Assets.Code.Init {
       // This replaces the base handling: the win is recorded on the world, then the results screen
       // shows no advanced result and passes the currency.
       selectedWorld.value.levelCompleted(selectedLevelNumber, data);
-      screens.levelFinished.refresh((LevelId) selectedLevelNumber, data, F.none<AdvancedLevelResult>(),
+      screens.levelFinished.refresh(selectedLevelNumber, data, F.none<AdvancedLevelResult>(),
         F.some(globalCurrency));
     }
   }
