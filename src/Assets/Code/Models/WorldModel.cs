@@ -75,7 +75,7 @@ namespace Assets.Code.Models {
       // One best-time, play-count and (advanced only) achievement pref per level, indexed by
       // LevelId value; the lists must stay in that order.
       for (var i=0; i<binding.numberOfLevels; i++) {
-        var label = getLevelLabel((LevelNumber) new LevelId(i));
+        var label = getLevelLabel(new LevelId(i));
         timesPlayed.Add(PrefVal.player.integer("times|" + label, 0));
         // A best time of -1 means no winning time has been stored yet.
         bestTimes.Add(PrefVal.player.flt("best-time|" + label, -1));
