@@ -13,7 +13,7 @@ namespace Assets.Code.Models {
     public static bool operator ==(LevelId left, LevelId right) => left.Equals(right);
     public static bool operator !=(LevelId left, LevelId right) => !left.Equals(right);
     public override string ToString() => $"{nameof(LevelId)}({value})";
-    public static implicit operator LevelNumber(LevelId ln) => new LevelNumber(ln.value+1);
+    public static implicit operator LevelNumber(LevelId id) => new LevelNumber(id.value+1);
   }
 
   /// <summary>
