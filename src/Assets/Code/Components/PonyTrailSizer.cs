@@ -25,10 +25,10 @@ namespace Assets.Code.Components {
         public void LateUpdate() {
             // A paused frame (time scale zero) passes no time, so there is no speed to measure.
             if (Time.deltaTime == 0) return;
-            var t = this.transform.position;
+            var position = this.transform.position;
             // Speed in world units per second from the last frame's movement.
-            var speed = (t - lastPos).magnitude / Time.deltaTime;
-            this.lastPos = t;
+            var speed = (position - lastPos).magnitude / Time.deltaTime;
+            this.lastPos = position;
             
             var lastWidth = trail.startWidth;
             // Speed above maxMoveSpeed makes Mathf.Lerp clamp to the range maximum.
