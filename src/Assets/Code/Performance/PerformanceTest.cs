@@ -71,11 +71,11 @@ namespace Assets.Code.Performance {
       this.startedRecording = false;
       this.physicsStarted = false;
       // Seconds times 100000, so a 1 ms step gives a bar 100 pixels tall.
-      var isFatal = this.lastDiff * 1000f * 100;
+      var barHeight = this.lastDiff * 1000f * 100;
       // Green up to 1 ms, red at 2 ms; the bar fades in between 0.5 ms and 1.5 ms.
-      var color = Color.Lerp(Color.green, Color.red, Mathf.InverseLerp(100f, 200f, isFatal));
-      color.a = Mathf.InverseLerp(50f, 150f, isFatal);
-      GUIDrawRect(new Rect(10f, 10f, 10f, isFatal), color);
+      var color = Color.Lerp(Color.green, Color.red, Mathf.InverseLerp(100f, 200f, barHeight));
+      color.a = Mathf.InverseLerp(50f, 150f, barHeight);
+      GUIDrawRect(new Rect(10f, 10f, 10f, barHeight), color);
     }
 
     public static void GUIDrawRect(Rect position, Color color) {
