@@ -42,9 +42,9 @@ namespace Assets.Code.Pony {
       submeshInstructions.attachmentList.AddRange(instruction.attachments);
       submeshInstructions.submeshInstructions.Clear(true);
       submeshInstructions.submeshInstructions.AddRange(instruction.submeshInstructions);
-      var muchMesh = generator.GenerateMesh(submeshInstructions);
-      this.mf.get.mesh = muchMesh.mesh;
-      this.mr.get.sharedMaterials = muchMesh.materials;
+      var meshAndMaterials = generator.GenerateMesh(submeshInstructions);
+      this.mf.get.mesh = meshAndMaterials.mesh;
+      this.mr.get.sharedMaterials = meshAndMaterials.materials;
     }
 
     /// <summary>
