@@ -185,10 +185,10 @@ namespace Assets.Code.Pony {
     /// </summary>
     private void fixSlots(List<Slot> slots) {
       for (int i = 0; i < slots.Count; i++) {
-        Slot oldSlot = slots[i];
+        Slot slot = slots[i];
         var found = false;
         foreach (PonyItemData activeItem in activeItems.Values) {
-          if (activeItem.name == oldSlot.data.Name) {
+          if (activeItem.name == slot.data.Name) {
             found = true;
             if (!isHead(activeItem.name)) {
               
@@ -197,25 +197,25 @@ namespace Assets.Code.Pony {
                 var color1 = itemColor.colorDark;
                 var color2 = itemColor.colorLight;
                 
-                if (lighterColor.Contains(slotCategory(oldSlot))) {
+                if (lighterColor.Contains(slotCategory(slot))) {
                   color1 = lightenColor(color1);
                   color2 = lightenColor(color2);
                 }
                 
-                oldSlot.Set2Colors(color1, color2);
-                SpineAttachmentMaterial.attachmentUpdateMaterial(oldSlot.attachment, itemColor.material);
+                slot.Set2Colors(color1, color2);
+                SpineAttachmentMaterial.attachmentUpdateMaterial(slot.attachment, itemColor.material);
               } catch (Exception) {
-                oldSlot.Set2Colors(Color.white, Color.white);
+                slot.Set2Colors(Color.white, Color.white);
               }
             }
             break;
           }
         }
         if (!found) {
-          oldSlot.Attachment = null;
+          slot.Attachment = null;
           // The list is never cleared, so eye slots from earlier apply calls stay in it.
-          if (isEye(oldSlot.data.Name))
-            inactiveEyes.Add(oldSlot);
+          if (isEye(slot.data.Name))
+            inactiveEyes.Add(slot);
         }
       }
     }
@@ -235,8 +235,8 @@ namespace Assets.Code.Pony {
       });
 
       for (int i = 0; i < slots.Count; i++) {
-        var oldSlot = slots[i];
-        oldSlot.Set2Colors(newColorDark, newColorLight);
+        var slot = slots[i];
+        slot.Set2Colors(newColorDark, newColorLight);
       }
     }
 
