@@ -30,8 +30,8 @@ namespace Assets.Code {
          // The background is chosen per block of levelsPerWorld ids and clamped to the last one;
          // with 10 per world, id 23 uses index 2. levelsPerWorld must not be zero.
          var backgroundIndex = Mathf.Clamp(levelId.value / levelsPerWorld, 0, backgrounds.Length - 1);
-         var complicatedWorldBackground = backgrounds[backgroundIndex];
-         background.sprite = isActive ? complicatedWorldBackground : inactiveBack;
+         var worldBackground = backgrounds[backgroundIndex];
+         background.sprite = isActive ? worldBackground : inactiveBack;
       }
       
       private void setStar(Image image, Sprite active, bool got, bool levelUnlocked) {
