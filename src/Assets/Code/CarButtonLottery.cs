@@ -11,11 +11,11 @@ namespace Assets.Code {
 
     private CarsSkinModel model;
 
-    public void setModel(CarsSkinModel model, FKRsGameConfig fKRsGameCongig) {
+    public void setModel(CarsSkinModel model, FKRsGameConfig gameConfig) {
       this.model = model;
       setCar(model.prefab);
       setCarScale(25);
-      uint lotteryPrice = fKRsGameCongig.coinCurrencySettings.lotteryAdditionalCarPrice;
+      uint lotteryPrice = gameConfig.coinCurrencySettings.lotteryAdditionalCarPrice;
       priceText.text = lotteryPrice.ToString();
       carName.text = model.prefab.iapData.defaultLanguageListing.title;
       // Sets visibility from the current unlock state before subscribing, so the button is right
