@@ -241,14 +241,14 @@ namespace Assets.Code.Screens.Forwarded {
               d.done += () => {
                 // This only allows startTransfer to run. The navigation buttons appear later, from
                 // outro.
-                System.Action showButtons = () => transfer = true;
+                System.Action allowTransfer = () => transfer = true;
                 if (availableIncentive.value) {
                   winningsBox.doubleCoins.gameObject.SetActive(true);
                   winningsBox.doubleAdAnimation.DORestart();
-                  ASync.WithDelay(winningsBox.doubleAdAnimation.duration, showButtons);
+                  ASync.WithDelay(winningsBox.doubleAdAnimation.duration, allowTransfer);
                 }
                 else {
-                  showButtons();
+                  allowTransfer();
                   // Without an ad offer the coins move by themselves after 2s, unless the player
                   // taps first.
                   ASync.WithDelay(2, startTransfer);
@@ -285,12 +285,12 @@ namespace Assets.Code.Screens.Forwarded {
     }
 
     public Either<CarWinnings, CurrencyWinnings> getRandomWinnings(uint finishedTimes, float distance, LevelFinishRewards rewards,
-        List<CarsSkinModel> EligibleCars) {
+        List<CarsSkinModel> eligibleCars) {
       // A car is possible only while some car is still locked. A finish count on the guaranteed
       // list always gives a car; otherwise it is left to chance.
-      if (EligibleCars.Count > 0 && (rewards.guaranteedCarWinningAfter.Contains(finishedTimes) ||
+      if (eligibleCars.Count > 0 && (rewards.guaranteedCarWinningAfter.Contains(finishedTimes) ||
                                      random.NextDouble() <= rewards.baseCarWinningChance)) {
-        return new Either<CarWinnings, CurrencyWinnings>(new CarWinnings(EligibleCars[random.Next(0, EligibleCars.Count)]));
+        return new Either<CarWinnings, CurrencyWinnings>(new CarWinnings(eligibleCars[random.Next(0, eligibleCars.Count)]));
       }
       return new Either<CarWinnings, CurrencyWinnings>(
           new CurrencyWinnings(Mathf.FloorToInt(distance * rewards.coinsPerUnit *
@@ -317,8 +317,8 @@ namespace Assets.Code.Screens.Forwarded {
       levelWon = data.won && gameConfig is FKRsGameConfig;
       if (levelWon && gameConfig is FKRsGameConfig) {
         var config = ((FKRsGameConfig) gameConfig).levelFinishSettings;
-        var EligibleCars = world.carsSkinModels.Where((c) => !c.isUnlocked.value).ToList();
-        winnings = getRandomWinnings(data.finishedTimes.value, data.distance, config, EligibleCars);
+        var eligibleCars = world.carsSkinModels.Where((c) => !c.isUnlocked.value).ToList();
+        winnings = getRandomWinnings(data.finishedTimes.value, data.distance, config, eligibleCars);
         winnings.voidFold(
             car => {
               winningsBox.carButton.setModel(car.car);
