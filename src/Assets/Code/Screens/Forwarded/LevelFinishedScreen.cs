@@ -322,8 +322,7 @@ namespace Assets.Code.Screens.Forwarded {
         winnings.voidFold(
             car => {
               winningsBox.carButton.setModel(car.car);
-              var winnintsCarTrans = winningsBox.carButton.transform;
-              winnintsCarTrans.localScale = Vector3.one * 1.9f;
+              winningsBox.carButton.transform.localScale = Vector3.one * 1.9f;
               // The car button is reused across results, so the previous click handler is removed
               // before a new one is added.
               lastsub?.unsubscribe();
