@@ -123,13 +123,13 @@ namespace Assets.Code.Screens.Forwarded {
       return $"{cents / 10 / 60}:{cents / 10 % 60:D2}{ms}";
     }
 
-    void doStarStuff(AdvancedLevelResult.StarState starState, StarWithParticlesBinding go) {
+    void doStarStuff(AdvancedLevelResult.StarState starState, StarWithParticlesBinding star) {
       // Stars earned before are shown at once; new ones stay hidden until their animation plays.
-      go.setActive(starState == AdvancedLevelResult.StarState.GOT_BEFORE);
+      star.setActive(starState == AdvancedLevelResult.StarState.GOT_BEFORE);
       if (starState == AdvancedLevelResult.StarState.GOT_NOW) {
         // Each newly earned star takes the next 0.4 s slot; the post-increment makes starDelay,
         // which starts at 1, count the slots used so far.
-        ASync.WithDelay(starDelay++ * DELAY_BETWEEN_STARS, go.animate);
+        ASync.WithDelay(starDelay++ * DELAY_BETWEEN_STARS, star.animate);
       }
     }
   }
