@@ -15,8 +15,8 @@ namespace Assets.Code.Screens.Coins
             this.target = target;
             pool = new GameObjectPool<GameObject>("Coins"
                 , createView: () => Object.Instantiate(coinPrefab)
-                , activateView: binding => { binding.gameObject.transform.SetParent(parent, false); binding.SetActive(true); }
-                , disableView: binding => binding.gameObject.SetActive(false)
+                , activateView: coin => { coin.gameObject.transform.SetParent(parent, false); coin.SetActive(true); }
+                , disableView: coin => coin.gameObject.SetActive(false)
                 );
         }
 
