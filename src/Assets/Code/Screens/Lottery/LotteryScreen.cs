@@ -98,20 +98,20 @@ namespace Assets.Code.Screens.Lottery {
             });
         }
 
-        private void openBox(LotteryBoxBinding subLotteryBoxBinding, CarsSkinModel carToshow, bool fireworks) {
-            subLotteryBoxBinding.opened = true;
+        private void openBox(LotteryBoxBinding lotteryBoxBinding, CarsSkinModel carToShow, bool fireworks) {
+            lotteryBoxBinding.opened = true;
             if (fireworks) {
-                subLotteryBoxBinding.openingFlashBang.gameObject.SetActive(true);
-                subLotteryBoxBinding.openingFlashBang.Play();
+                lotteryBoxBinding.openingFlashBang.gameObject.SetActive(true);
+                lotteryBoxBinding.openingFlashBang.Play();
             }
-            subLotteryBoxBinding.openingFlash.gameObject.SetActive(true);
-            subLotteryBoxBinding.openingFlash.Play();
+            lotteryBoxBinding.openingFlash.gameObject.SetActive(true);
+            lotteryBoxBinding.openingFlash.Play();
             ASync.WithDelay(0.25f, () => {
                 // Skips the reveal if play() reset the round during the 0.25 s flash.
                 if (!opened) return;
-                subLotteryBoxBinding.box.SetActive(false);
-                subLotteryBoxBinding.carButton.setModel(carToshow, gameConfig.mapVal(baseCfg => (FKRsGameConfig) baseCfg));
-                subLotteryBoxBinding.carButton.gameObject.SetActive(true);
+                lotteryBoxBinding.box.SetActive(false);
+                lotteryBoxBinding.carButton.setModel(carToShow, gameConfig.mapVal(baseCfg => (FKRsGameConfig) baseCfg));
+                lotteryBoxBinding.carButton.gameObject.SetActive(true);
             });
         }
 
@@ -119,9 +119,9 @@ namespace Assets.Code.Screens.Lottery {
             if (!opened) return;
             // Each call reveals one closed box and reschedules itself after 1.5 s until none is
             // left closed. A play() call that resets opened stops the chain.
-            var firstOrDefault = boxes.FirstOrDefault(box => !box.opened);
-            if (firstOrDefault != null) {
-                openBox(firstOrDefault, randomCars[boxes.IndexOf(firstOrDefault)], false);
+            var closedBox = boxes.FirstOrDefault(box => !box.opened);
+            if (closedBox != null) {
+                openBox(closedBox, randomCars[boxes.IndexOf(closedBox)], false);
                 ASync.WithDelay(1.5f, openInWave);
             }
             else {
@@ -135,30 +135,30 @@ namespace Assets.Code.Screens.Lottery {
         public void Awake() {
             for (var i = 0; i < targets.Length; ++i) {
                 boxes.Add(prefab.clone(null, null, targets[i]));
-                var subLotteryBoxBinding = boxes[i];
+                var lotteryBoxBinding = boxes[i];
                 // Copy of the loop index, because closures capturing i directly would all see its
                 // final value.
                 var carToUnlock = i;
 
-                subLotteryBoxBinding.gameObject.uiClick().subscribe(_ => {
-                    if (subLotteryBoxBinding.opened) return;
+                lotteryBoxBinding.gameObject.uiClick().subscribe(_ => {
+                    if (lotteryBoxBinding.opened) return;
                     if (!opened) {
                         // Only the first click of a round grants a free car and starts the wave.
                         // Later clicks just reveal their box early.
                         randomCars[carToUnlock].unlockPermanently();
                         currencyManager.gameObject.SetActive(true);
-                        openBox(subLotteryBoxBinding, randomCars[carToUnlock], true);
+                        openBox(lotteryBoxBinding, randomCars[carToUnlock], true);
                         // Set after openBox, whose delayed reveal checks this flag 0.25 s later,
                         // when it is already true.
                         opened = true;
                         ASync.WithDelay(1.5f, openInWave);
                     }
                     else {
-                        openBox(subLotteryBoxBinding, randomCars[carToUnlock], false);
+                        openBox(lotteryBoxBinding, randomCars[carToUnlock], false);
                     }
                 });
 
-                subLotteryBoxBinding.carButton.gameObject.uiClick().subscribe(_ => {
+                lotteryBoxBinding.carButton.gameObject.uiClick().subscribe(_ => {
                     //do not allow clicking the button if the car has been unlocked already                    
                     if (randomCars[carToUnlock].isUnlocked.value) return;
                     
@@ -167,8 +167,8 @@ namespace Assets.Code.Screens.Lottery {
                     // Coins are deducted only when the balance covers the price, and the car is
                     // unlocked right after.
                     if (currencyManager.totalCurrency.value >= price) {
-                        subLotteryBoxBinding.openingFlashBang.gameObject.SetActive(true);
-                        subLotteryBoxBinding.openingFlashBang.Play();
+                        lotteryBoxBinding.openingFlashBang.gameObject.SetActive(true);
+                        lotteryBoxBinding.openingFlashBang.Play();
                         currencyManager.totalCurrency.value -= price;
                         randomCars[carToUnlock].unlockPermanently();
                     }
