@@ -23,9 +23,7 @@ namespace Assets.Code.Utils {
                 var velocityDiff = velocity - previousVelocity;
                 // Squared change in velocity over one physics step, e.g. (0,-5) to (0,-1) gives
                 // 16.
-                var velocitySqrMag = velocityDiff.sqrMagnitude;
-
-                collisionForce.push(velocitySqrMag);
+                collisionForce.push(velocityDiff.sqrMagnitude);
             }
 
             // One extra step is reported after contact begins, so a touch lasting one step still
