@@ -51,10 +51,10 @@ namespace Assets.Code.Utils {
         static void transferMaterial(GameObject thiz, GameObject that) {
             if (!thiz || !that) return;
             // SpriteRenderer check is only used to avoid nasty runtime errors, will silently fail
-            var thizMat =  thiz.GetComponent<SpriteRenderer>();
-            var thatMat = that.GetComponent<SpriteRenderer>();
-            if (!thizMat || !thatMat) return;
-            thatMat.sharedMaterial = thizMat.sharedMaterial;
+            var thizRenderer =  thiz.GetComponent<SpriteRenderer>();
+            var thatRenderer = that.GetComponent<SpriteRenderer>();
+            if (!thizRenderer || !thatRenderer) return;
+            thatRenderer.sharedMaterial = thizRenderer.sharedMaterial;
         }
 
         void explode() {
