@@ -196,7 +196,7 @@ namespace Assets.Code.Screens.Forwarded {
       }
       d.done += outro;
       numbers.Add(d);
-      coinTransferAnimation.spawnNewCoins(Mathf.CeilToInt(15));
+      coinTransferAnimation.spawnNewCoins(15);
     }
 
     void setParticleSystemsActive(bool value) {
